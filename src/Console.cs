@@ -664,7 +664,7 @@ public class Console
     /// Logs an exception to Unity, mirrors it in the console, pauses the game and shows it in a
     /// confirmation dialog with the game version.
     /// </summary>
-    public void HandleException(System.Exception e, Object context)
+    public void HandleException(System.Exception e, Object context = null)
     {
         // First send the actual error to the unity console for debugging
         Debug.LogException(e, context);

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using System.Runtime.Remoting.Lifetime;
 
 /// <summary>
 /// Holds the catalogue of trigger and action kinds plus the scripted events built from them, and
