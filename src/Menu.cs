@@ -1029,7 +1029,7 @@ public class Menu : MonoBehaviour
     {
         // The dropdown index maps directly into Screen.resolutions, as filled by UpdateSettings.
         Screen.SetResolution(Screen.resolutions[settingsResolution.value].width, Screen.resolutions[settingsResolution.value].height, Screen.fullScreen);
-        settings.resolution = Screen.resolutions[settingsResolution.value].width + " x " + Screen.resolutions[settingsResolution.value].height;
+        settings.SetResolution(Screen.resolutions[settingsResolution.value].width + " x " + Screen.resolutions[settingsResolution.value].height);
     }
 
     public void SetUIScaleUI(string value)

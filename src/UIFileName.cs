@@ -33,8 +33,8 @@ public class UIFileName : MonoBehaviour
 		}
 		else
 		{
-			// In the editor menu the name becomes the new file name instead of the save/load text.
-			if (menu.missionType == "Editor")
+			// A row of the editor's new-map list gives the new map's save file; a save/load row fills its field.
+			if (transform.parent == menu.editorNewFileList)
 			{
 				menu.editorNewFileName = fileName;
 			}

@@ -123,10 +123,17 @@ public static class Scenes
         menu.editorMenu = new GameObject[2];
         menu.editorNewTypeToggle = Array<Toggle>(3, "New Map Type", ui);
         menu.campaignDifficultyDropdown = Add<Dropdown>("Campaign Difficulty", ui);
+        menu.campaignDifficultyDropdown.AddOptions(Game.difficultyName);
         menu.editorNewNameText = Add<InputField>("New Map Name", ui);
         menu.editorDescriptionInput = Add<InputField>("Map Description", ui);
         menu.saveloadInput = Add<InputField>("Save Name", ui);
-        menu.confirmationInput = Add<InputField>("Confirmation Input", ui);
+        // The confirmation's button labels sit on their buttons, and the new-map file list in a scroll
+        // view: ShowConfirmation and ShowEditorMenu show and hide those parents.
+        menu.confirmationPanel = Add<RectTransform>("Confirmation", ui);
+        menu.confirmationInput = Add<InputField>("Confirmation Input", menu.confirmationPanel);
+        menu.confirmationButton1 = Add<Text>("Text", Add<Button>("Button 1", menu.confirmationPanel).transform);
+        menu.confirmationButton2 = Add<Text>("Text", Add<Button>("Button 2", menu.confirmationPanel).transform);
+        menu.editorNewFileList = Add<RectTransform>("Content", Add<RectTransform>("Viewport", Add<ScrollRect>("Save Files", ui).transform));
         menu.settingsMusicVolumeInput = Add<InputField>("Music Volume", ui);
         menu.settingsEffectsVolumeInput = Add<InputField>("Effects Volume", ui);
         menu.settingsUIScaleInput = Add<InputField>("UI Scale", ui);
