@@ -23,7 +23,8 @@ namespace UnityEngine
         static int nextID = 1;
         internal bool destroyed;
         readonly int instanceID = nextID++;
-        public string name { get; set; } = "";
+        string nameValue = "";
+        public virtual string name { get { return nameValue; } set { nameValue = value; } }
 
         public int GetInstanceID() { return instanceID; }
 
@@ -180,6 +181,7 @@ namespace UnityEngine
     public class Component : Object
     {
         public GameObject gameObject { get; internal set; }
+        public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
         public Transform transform { get { return gameObject.transform; } }
         public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 
