@@ -190,9 +190,12 @@ public static class Scenes
         h.rectTransform = (RectTransform)healthBar.transform;
         h.fill1 = Add<RectTransform>("Fill 1", healthBar.transform);
         h.fill2 = Add<RectTransform>("Fill 2", healthBar.transform);
+        game.prefabHealthBar = healthBar;
         game.folderHealthBars = Add<RectTransform>("Health Bars", canvas);
 
         // Interface
+        ui.folderUINetworksRectTransform = Add<RectTransform>("Networks", canvas);
+        ui.folderUINetworks = ui.folderUINetworksRectTransform.gameObject;
         ui.folderUIBuildings = Array<RectTransform>(3, "Build Tab", canvas);
         ui.selectionTarget = Array<Toggle>(4, "Target Mode", canvas);
         ui.selectionPriority = Array<Toggle>(4, "Priority Mode", canvas);

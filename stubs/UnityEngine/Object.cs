@@ -263,7 +263,7 @@ namespace UnityEngine
             Component c = (Component)Create(type);
             c.gameObject = this;
             components.Add(c);
-            if (c is MonoBehaviour m) Engine.Register(m);
+            Engine.Register(c);
             return c;
         }
 
