@@ -204,6 +204,11 @@ public static class Scenes
         ui.folderUINetworksRectTransform = Add<RectTransform>("Networks", canvas);
         ui.folderUINetworks = ui.folderUINetworksRectTransform.gameObject;
         ui.folderUIBuildings = Array<RectTransform>(3, "Build Tab", canvas);
+        // The console panel holds its input and the scroll view, whose content holds the output
+        ui.consoleDisplay = Add<RectTransform>("Console", canvas).gameObject;
+        ui.consoleInput = Add<InputField>("Console Input", ui.consoleDisplay.transform);
+        ui.consoleOutputScrollView = Add<RectTransform>("Console Output", ui.consoleDisplay.transform);
+        ui.consoleOutput = Add<Text>("Text", Add<RectTransform>("Content", ui.consoleOutputScrollView));
         ui.selectionTarget = Array<Toggle>(4, "Target Mode", canvas);
         ui.selectionPriority = Array<Toggle>(4, "Priority Mode", canvas);
         ui.menu = Array<RectTransform>(3, "Menu", canvas);
