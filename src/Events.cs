@@ -577,7 +577,7 @@ public class Events {
             case "<": return var1 < var2;
             case ">": return var1 > var2;
             case "<=": return var1 <= var2;
-            case ">=": return var1 >= var2;
+            case "=>": return var1 >= var2;
             case "=": return var1 == var2;
             default: return false;
         }

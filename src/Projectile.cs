@@ -184,7 +184,7 @@ public class Projectile : MonoBehaviour
         // Removal from the tile list must happen before the object is gone, or the tile keeps a
         // dead reference.
         if (lastTile != null) lastTile.missiles.Remove(this);
-        Destroy(gameObject);
+        Object.Destroy(gameObject);
         game.profiler.ScriptEnd("Projectile.Update");
     }
 
@@ -208,11 +208,11 @@ public class Projectile : MonoBehaviour
             game.CreateExplosion(1, t.p);
             game.CreateExplosion(1, t.p + (Vector3.up / 2));
             foreach (GameObject g in t.environmentObjects)
-                Destroy(g);
+                Object.Destroy(g);
             t.environmentObjects.Clear();
             // Existing debris is removed before adding new debris so the tile never holds two
             // debris objects.
-            if (t.hasDebris) Destroy(t.debrisObject);
+            if (t.hasDebris) Object.Destroy(t.debrisObject);
             t.AddDebris(30);
             if (t.buildingID > -1)
                 t.Destroy(true);

@@ -1339,6 +1339,8 @@ public class Tile
         if (buildingObject != null)
         {
             GameObject.Destroy(buildingObject);
+            // The object goes at the end of the frame; its parts stop moving now
+            building.active = false;
         }
         if (shieldObject != null)
         {

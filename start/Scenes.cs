@@ -84,6 +84,14 @@ public static class Scenes
             b.constructionHeight = 1;
             b.playerColors = new Renderer[] { Add<MeshRenderer>("Color", g.transform) };
             b.turretCannon = new GameObject[id == 4 ? 2 : 1];
+            if (b.isTurret)
+            {
+                // The cannons sit on the pitch part, inside the yaw part, above the ground
+                b.turretRotate1 = Add<Transform>("Rotate 1", g.transform).gameObject;
+                b.turretRotate1.transform.localPosition = new Vector3(0, 0.6f, 0);
+                b.turretRotate2 = Add<Transform>("Rotate 2", b.turretRotate1.transform).gameObject;
+                for (int i = 0; i < b.turretCannon.Length; i++) b.turretCannon[i] = Add<Transform>("Cannon " + i, b.turretRotate2.transform).gameObject;
+            }
             b.panels = new Transform[2];
             prefabs[id] = g;
         }
@@ -180,6 +188,9 @@ public static class Scenes
             p.explosionID = i;
             p.soundID1 = 10 + i;
             p.soundID2 = 20 + i;
+            // Missiles (2) start slow and speed up
+            p.speed = i == 2 ? 2 : 6;
+            p.health = 10;
             game.prefabProjectiles[i] = g;
         }
         game.prefabExplosions = new GameObject[7];
@@ -211,6 +222,8 @@ public static class Scenes
         ui.editorTab = new GameObject[5];
         ui.editorTabHoverA = Array<Image>(5, "Editor Tab Hover A", canvas);
         ui.editorTabHoverB = Array<Image>(5, "Editor Tab Hover B", canvas);
+        ui.gameEndVictory = Add<RectTransform>("Victory", canvas).gameObject;
+        ui.gameEndDefeat = Add<RectTransform>("Defeat", canvas).gameObject;
         ui.dialogueDisplayMenuButton = Array<Button>(8, "Dialogue Option", canvas);
         foreach (Button b in ui.dialogueDisplayMenuButton) Add<Text>("Text", b.transform);
 

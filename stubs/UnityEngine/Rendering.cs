@@ -12,10 +12,15 @@ namespace UnityEngine
         public float fieldOfView = 60;
         public float nearClipPlane = 0.3f, farClipPlane = 1000;
 
+        // The first camera tagged MainCamera is kept while it stays live, enabled, active and tagged, as
+        // health bars ask for it every frame.
+        static Camera cachedMain;
+
         public static Camera main
         {
             get
             {
+                if (cachedMain != null && cachedMain.enabled && cachedMain.gameObject.activeInHierarchy && cachedMain.tag == "MainCamera") return cachedMain;
                 Camera found = null;
                 foreach (GameObject g in Engine.roots.ToArray())
                 {
@@ -24,6 +29,7 @@ namespace UnityEngine
                         if (c.enabled && (found == null || c.tag == "MainCamera" && found.tag != "MainCamera")) found = c;
                     }
                 }
+                if (found != null && found.tag == "MainCamera") cachedMain = found;
                 return found;
             }
         }
