@@ -19,6 +19,8 @@ public class InputTests : Play
         s.SetMission("Skirmish", 0, "", "");
         Load("Level");
         game = Find<Game>();
+        // The opening "Zoom to player" event's camera move is stopped, so the test places the camera
+        game.cameraMoving = game.cameraZooming = false;
         game.cameraPosition.transform.localPosition = new Vector3(4, 0, 4.5f);
         game.cameraPosition.transform.localRotation = Quaternion.Euler(60, 0, 0);
         game.mainCamera.transform.localPosition = new Vector3(0, 0, -12);
@@ -68,7 +70,8 @@ public class InputTests : Play
         Click(inside);
         Assert.Same(inside, game.currentTile);
         Assert.True(inside.buildingID == 3 && inside.player == 0 && inside.constructing);
-        Assert.Equal(metal - 60, Metal());
+        // Paid at once; the networks keep producing meanwhile
+        Assert.InRange(Metal(), metal - 60, metal - 59);
 
         Click(outside);
         Assert.Equal(-1, outside.buildingID);
@@ -111,6 +114,12 @@ public class InputTests : Play
         Assert.Equal(new[] { turret }, game.selectionTiles);
         game.ui.SetTargetMode(0);
         Assert.Equal(0, turret.modeTarget);
+
+        Press(KeyCode.Delete);
+        Assert.Equal(3, turret.buildingID);
+        Press(KeyCode.Delete, KeyCode.LeftShift);
+        Assert.Equal(-1, turret.buildingID);
+        Assert.Empty(game.selectionTiles);
     }
 
     [Fact]
