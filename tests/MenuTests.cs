@@ -168,11 +168,10 @@ public class MenuTests : Play
         Frames(1);
         Assert.Equal(0.3f, music.sound.volume, 3);
 
-        // In Level (whose frames need Game) the picker takes a level track, never the last one again.
+        // In Level a level track plays, and the picker never takes the last one again.
         SceneManager.LoadScene("Level");
-        Frames(1);
+        Frames(2);
         music = Find<Music>();
-        music.PickTrack();
         int first = music.track;
         Assert.InRange(first, 1, 2);
         music.PickTrack();
