@@ -191,6 +191,7 @@ public static class MapLoader
 
             Tile tile = game.tiles[cx, cz];
             tile.SetY(GetInt(xmlNode5, "y", -1), GetInt(xmlNode5, "t", -1));
+            tile.AddRock(false);
             tile.AddMetal(false);
             if (GetBool(xmlNode5, "m", false))
             {
@@ -268,6 +269,7 @@ public static class MapLoader
             component.Setup(game, GetInt(xmlNode, "player", -1), game.tiles[GetInt(xmlNode, "tileX", 0), GetInt(xmlNode, "tileZ", 0)], game.tiles[GetInt(xmlNode, "tileTargetX", 0), GetInt(xmlNode, "tileTargetZ", 0)], GetFloat(xmlNode, "damage", 0.0f), GetFloat(xmlNode, "range", 0.0f), true);
             component.style = GetInt(xmlNode, "style", 0);
             component.speed = GetFloat(xmlNode, "speed", 0.0f);
+            component.range = GetFloat(xmlNode, "range", 0.0f);
             component.target = new Vector3(GetFloat(xmlNode, "targetX", 0.0f), GetFloat(xmlNode, "targetY", 0.0f), GetFloat(xmlNode, "targetZ", 0.0f));
             component.distance = GetFloat(xmlNode, "distance", 0.0f);
             component.missleAngle = GetFloat(xmlNode, "missleAngle", 0.0f);

@@ -1512,11 +1512,10 @@ public class Tile
             return;
         }
 
-        // No return follows, so Destroy can run here and again below; buildingData is already null
-        // by the time the next check reads it.
         if (buildingData.requireMetal != game.tiles[x, z].hasMetal)
         {
             Destroy();
+            return;
         }
 
         if (buildingData.requireSteam != game.tiles[x, z].hasSteam)

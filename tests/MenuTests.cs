@@ -12,7 +12,7 @@ public class MenuTests : Play
 {
     // Loads the Menu scene on a tab the way the Level hands it back ("Menu-Editor" opens the Editor tab), then
     // zooms in until the planet shows.
-    static Menu OpenMenu(string tab = "Campaign", int frames = 6)
+    internal static Menu OpenMenu(string tab = "Campaign", int frames = 6)
     {
         Load("Menu");
         if (tab != "Campaign")
@@ -26,7 +26,7 @@ public class MenuTests : Play
 
     // A left click on a globe tile: the camera turns to face a point inside the tile's mesh, the mouse is
     // put over it and button 0 goes down for one frame, so the engine sends OnMouseDown.
-    static void Click(Menu menu, int tile)
+    internal static void Click(Menu menu, int tile)
     {
         PlanetTile t = menu.planet.planetTiles[tile];
         Vector3[] v = t.meshFilter.mesh.vertices;
