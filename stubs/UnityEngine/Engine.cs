@@ -284,8 +284,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get { return Engine.frameStep; } }
         public static float time { get; internal set; }
         public static float unscaledTime { get; internal set; }
-        public static float realtimeSinceStartup { get { return unscaledTime; } }
-        public static int frameCount { get { return Engine.frameCount; } }
     }
 
     // Keys and buttons are held from SetKey/SetMouseButton until released; the "Down" and "Up" forms
@@ -300,12 +298,9 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) { return keys.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return keys.Contains(key) && !previousKeys.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return !keys.Contains(key) && previousKeys.Contains(key); }
         public static bool GetMouseButton(int button) { return mouse[button]; }
         public static bool GetMouseButtonDown(int button) { return mouse[button] && !previousMouse[button]; }
-        public static bool GetMouseButtonUp(int button) { return !mouse[button] && previousMouse[button]; }
         public static float GetAxis(string axisName) { return axes.TryGetValue(axisName, out float v) ? v : 0; }
-        public static bool anyKey { get { return keys.Count > 0 || mouse[0] || mouse[1] || mouse[2]; } }
 
         public static void SetKey(KeyCode key, bool down) { if (down) keys.Add(key); else keys.Remove(key); }
         public static void SetMouseButton(int button, bool down) { mouse[button] = down; }
@@ -333,7 +328,6 @@ namespace UnityEngine
     {
         public int width { get; set; }
         public int height { get; set; }
-        public override string ToString() { return width + " x " + height; }
     }
 
     // A fixed 1920 x 1080 screen; SetResolution only records what it is given.
@@ -349,7 +343,6 @@ namespace UnityEngine
                 return new[] { new Resolution { width = 1280, height = 720 }, new Resolution { width = 1600, height = 900 }, new Resolution { width = 1920, height = 1080 } };
             }
         }
-        public static Resolution currentResolution { get { return new Resolution { width = width, height = height }; } }
         public static void SetResolution(int width, int height, bool fullscreen)
         {
             Screen.width = width;
@@ -361,7 +354,6 @@ namespace UnityEngine
     public static class Application
     {
         internal static bool quitRequested;
-        public static bool isPlaying { get { return true; } }
         // The start program's frame loop ends once Quit has been called.
         public static bool quitting { get { return quitRequested; } }
         public static void Quit() { quitRequested = true; }
@@ -370,7 +362,6 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         public string text { get; }
-        public TextAsset() : this("") { }
         public TextAsset(string text) { this.text = text; }
     }
 
@@ -392,12 +383,8 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { System.Console.WriteLine(message); }
-        public static void Log(object message, Object context) { Log(message); }
-        public static void LogWarning(object message) { Log(message); }
-        public static void LogWarning(object message, Object context) { Log(message); }
         public static void LogError(object message) { System.Console.WriteLine("Error: " + message); }
         public static void LogError(object message, Object context) { LogError(message); }
-        public static void LogException(Exception exception) { LogException(exception, null); }
         public static void LogException(Exception exception, Object context)
         {
             Engine.exceptions.Add(exception);

@@ -10,7 +10,6 @@ namespace UnityEngine
     public sealed class Camera : Behaviour
     {
         public float fieldOfView = 60;
-        public float nearClipPlane = 0.3f, farClipPlane = 1000;
 
         // The first camera tagged MainCamera is kept while it stays live, enabled, active and tagged, as
         // health bars ask for it every frame.
@@ -60,16 +59,7 @@ namespace UnityEngine
         public Color[] colors = new Color[0];
         public Vector3[] normals = new Vector3[0];
 
-        public void Clear()
-        {
-            vertices = new Vector3[0];
-            triangles = new int[0];
-            uv = new Vector2[0];
-            colors = new Color[0];
-            normals = new Vector3[0];
-        }
         public void RecalculateNormals() { normals = new Vector3[vertices.Length]; }
-        public void RecalculateBounds() { }
     }
 
     public sealed class MeshFilter : Component
@@ -97,12 +87,10 @@ namespace UnityEngine
     {
         internal readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
         public void SetColor(string name, Color value) { colors[name] = value; }
-        public Color GetColor(string name) { return colors.TryGetValue(name, out Color c) ? c : Color.white; }
     }
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         public Material sharedMaterial;
         Material instance;
         MaterialPropertyBlock block;
@@ -142,7 +130,6 @@ namespace UnityEngine
         public Vector3 point { get; set; }
         public float distance { get; set; }
         public Collider collider { get; set; }
-        public Transform transform { get { return collider == null ? null : collider.transform; } }
     }
 
     // Raycasts test every triangle of the active MeshColliders in world space and report the nearest.
@@ -200,7 +187,6 @@ namespace UnityEngine
         public float volume = 1;
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = clip != null; }
-        public void Stop() { isPlaying = false; }
     }
 
     public sealed class Sprite : Object { }

@@ -9,7 +9,6 @@ namespace UnityEngine.EventSystems
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
 
     public enum UnityEventCallState { Off = 0, EditorAndRuntime = 1, RuntimeOnly = 2 }
@@ -20,19 +19,9 @@ namespace UnityEngine.Events
         public void SetPersistentListenerState(int index, UnityEventCallState state) { states[index] = state; }
     }
 
-    public class UnityEvent : UnityEventBase
-    {
-        readonly List<UnityAction> listeners = new List<UnityAction>();
-        public void AddListener(UnityAction call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction call) { listeners.Remove(call); }
-        public void Invoke() { foreach (UnityAction a in listeners.ToArray()) a(); }
-    }
-
     public abstract class UnityEvent<T0> : UnityEventBase
     {
         readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
-        public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in listeners.ToArray()) a(arg0); }
     }
 }
@@ -55,7 +44,6 @@ namespace UnityEngine.UI
     public class Image : MaskableGraphic
     {
         public Sprite sprite;
-        public float fillAmount = 1;
     }
 
     public struct ColorBlock
@@ -63,8 +51,6 @@ namespace UnityEngine.UI
         public Color normalColor { get; set; }
         public Color highlightedColor { get; set; }
         public Color pressedColor { get; set; }
-        public Color selectedColor { get; set; }
-        public Color disabledColor { get; set; }
     }
 
     public class Selectable : EventSystems.UIBehaviour
@@ -74,11 +60,7 @@ namespace UnityEngine.UI
         public virtual void Select() { }
     }
 
-    public class Button : Selectable
-    {
-        public class ButtonClickedEvent : Events.UnityEvent { }
-        public ButtonClickedEvent onClick = new ButtonClickedEvent();
-    }
+    public class Button : Selectable { }
 
     public class Toggle : Selectable
     {
@@ -105,11 +87,9 @@ namespace UnityEngine.UI
         internal static InputField focused;
         public string text = "";
         public OnValidateInput onValidateInput { get; set; }
-        public int characterLimit;
         public bool isFocused { get { return focused == this && gameObject.activeInHierarchy; } }
         public override void Select() { focused = this; }
         public void ActivateInputField() { focused = this; }
-        public void DeactivateInputField() { if (focused == this) focused = null; }
     }
 
     public class Dropdown : Selectable
