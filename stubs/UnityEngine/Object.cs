@@ -33,6 +33,8 @@ namespace UnityEngine
             return ReferenceEquals(x, y);
         }
         public static bool operator !=(Object x, Object y) { return !(x == y); }
+        // As in Unity, an object converts to bool, which the first commit's overloads bind through
+        public static implicit operator bool(Object exists) { return !IsNull(exists); }
         public override bool Equals(object other) { return other is Object o ? this == o : other == null && destroyed; }
         public override int GetHashCode() { return instanceID; }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
