@@ -22,24 +22,10 @@ public class CampaignTests : Play
         return menu;
     }
 
-    // A left click on a globe tile, as in MenuTests
-    static void Click(Menu menu, int tile)
-    {
-        PlanetTile t = menu.planet.planetTiles[tile];
-        Vector3[] v = t.meshFilter.mesh.vertices;
-        Vector3 p = t.transform.TransformPoint((v[0] * 2 + v[1] + v[2]) / 4);
-        menu.cameraPosition.transform.rotation = Quaternion.LookRotation(-p);
-        Input.mousePosition = Camera.main.WorldToScreenPoint(p);
-        Input.SetMouseButton(0, true);
-        Frames(1);
-        Input.SetMouseButton(0, false);
-        Frames(1);
-    }
-
     // Clicks a mission's tile, then Play; the Level starts from the mission's map
     static Game PlayMission(Menu menu, int tile)
     {
-        Click(menu, tile);
+        MenuTests.Click(menu, tile);
         Assert.True(menu.campaignPanel.activeSelf);
         menu.PlayCampaignMap();
         Frames(2);
@@ -96,9 +82,9 @@ public class CampaignTests : Play
         Assert.Contains(next, m => m.missionID == 1);
         Assert.All(next, m => Assert.True(m.available && menu.planet.planetTiles[m.tileID].color == 7));
         Assert.False(menu.planet.missions[2].available);
-        Click(menu, menu.planet.missions[2].tileID);
+        MenuTests.Click(menu, menu.planet.missions[2].tileID);
         Assert.False(menu.campaignPanel.activeSelf);
-        Click(menu, 80);
+        MenuTests.Click(menu, 80);
         Assert.True(menu.campaignPanel.activeSelf);
     }
 }

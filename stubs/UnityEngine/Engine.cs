@@ -44,23 +44,16 @@ namespace UnityEngine
 
         public static void Reset()
         {
-            foreach (GameObject g in roots.ToArray()) g.DestroyNow();
-            foreach (GameObject g in assets) g.DestroyNow();
-            roots.Clear();
-            assets.Clear();
-            behaviours.Clear();
-            colliders.Clear();
+            UnloadScene();
             pendingDestroy.Clear();
             exceptions.Clear();
             pendingScene = null;
             activeScene = "";
-            hover = null;
             frameCount = 0;
             Time.timeScale = 1;
             Time.time = Time.unscaledTime = 0;
             Input.Reset();
             Screen.SetResolution(1920, 1080, true);
-            UI.InputField.focused = null;
             Application.quitRequested = false;
         }
 
@@ -188,10 +181,9 @@ namespace UnityEngine
             Send(m, 0);
         }
 
-        static void SwitchScene()
+        // Every object of the scene and its prefabs goes, with the focus and the hover
+        static void UnloadScene()
         {
-            string name = pendingScene;
-            pendingScene = null;
             foreach (GameObject g in roots.ToArray()) g.DestroyNow();
             foreach (GameObject g in assets) g.DestroyNow();
             roots.Clear();
@@ -200,6 +192,13 @@ namespace UnityEngine
             colliders.Clear();
             hover = null;
             UI.InputField.focused = null;
+        }
+
+        static void SwitchScene()
+        {
+            string name = pendingScene;
+            pendingScene = null;
+            UnloadScene();
             if (!scenes.TryGetValue(name, out Action build))
             {
                 Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings");
