@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using RENVETEC;
 using UnityEngine;
 using UnityEngine.UI;
@@ -39,6 +40,14 @@ public static class Scenes
         T[] a = new T[length];
         for (int i = 0; i < length; i++) a[i] = new T();
         return a;
+    }
+
+    // A scroll view whose content the scripts fill; its ScrollRect goes on the scrolling list if there is one
+    static RectTransform ScrollContent(string name, Transform parent, List<ScrollRect> scrolling = null)
+    {
+        ScrollRect s = Add<ScrollRect>(name, parent);
+        scrolling?.Add(s);
+        return Add<RectTransform>("Content", Add<RectTransform>("Viewport", s.transform));
     }
 
     static Camera CameraUnder(out GameObject pivot)
@@ -128,7 +137,8 @@ public static class Scenes
         menu.campaignNewBuildings = Array<Image>(5, "New Building", ui);
         menu.campaignNewUpgrades = Array<Image>(5, "New Upgrade", ui);
         menu.campaignNewUpgradeLabels = Array<Text>(5, "New Upgrade Label", ui);
-        menu.editorMenu = new GameObject[2];
+        // The new-map screen and the saved map's details: the display keeps them, and ShowEditorMenu picks one
+        menu.editorMenu = new GameObject[] { Add<RectTransform>("New Map", ui).gameObject, Add<RectTransform>("Map Details", ui).gameObject };
         menu.editorNewTypeToggle = Array<Toggle>(3, "New Map Type", ui);
         menu.campaignDifficultyDropdown = Add<Dropdown>("Campaign Difficulty", ui);
         menu.campaignDifficultyDropdown.AddOptions(Game.difficultyName);
@@ -141,7 +151,7 @@ public static class Scenes
         menu.confirmationInput = Add<InputField>("Confirmation Input", menu.confirmationPanel);
         menu.confirmationButton1 = Add<Text>("Text", Add<Button>("Button 1", menu.confirmationPanel).transform);
         menu.confirmationButton2 = Add<Text>("Text", Add<Button>("Button 2", menu.confirmationPanel).transform);
-        menu.editorNewFileList = Add<RectTransform>("Content", Add<RectTransform>("Viewport", Add<ScrollRect>("Save Files", ui).transform));
+        menu.editorNewFileList = ScrollContent("Save Files", menu.editorMenu[0].transform);
         menu.settingsMusicVolumeInput = Add<InputField>("Music Volume", ui);
         menu.settingsEffectsVolumeInput = Add<InputField>("Effects Volume", ui);
         menu.settingsUIScaleInput = Add<InputField>("UI Scale", ui);
@@ -152,11 +162,15 @@ public static class Scenes
             menu.settingsMusicVolumeInput, menu.settingsEffectsVolumeInput, menu.settingsUIScaleInput, menu.settingsRotateSpeedInput,
             menu.settingsZoomSpeedInput, menu.settingsPanSpeedInput };
         menu.clickBlocker = new RectTransform[0];
+        menu.scaledObjects = new List<GameObject> { menu.confirmationPanel.gameObject, menu.editorMenu[0], menu.editorMenu[1] };
+        menu.hiddenObjects = new List<GameObject>(menu.editorMenu);
     }
 
     static void BuildLevel()
     {
         Camera camera = CameraUnder(out GameObject pivot);
+        // Tilted inside the manual camera's range, 30 to 90
+        pivot.transform.localRotation = Quaternion.Euler(60, 0, 0);
         Settings settings = Add<Settings>("Settings");
         MusicObject(settings);
 
@@ -218,7 +232,13 @@ public static class Scenes
         // The console panel holds its input and the scroll view, whose content holds the output
         ui.consoleDisplay = Add<RectTransform>("Console", canvas).gameObject;
         ui.consoleInput = Add<InputField>("Console Input", ui.consoleDisplay.transform);
-        ui.consoleOutputScrollView = Add<RectTransform>("Console Output", ui.consoleDisplay.transform);
+        ui.scrollingObjects = new List<ScrollRect> { Add<ScrollRect>("Console Output", ui.consoleDisplay.transform) };
+        ui.consoleOutputScrollView = (RectTransform)ui.scrollingObjects[0].transform;
+        ui.saveloadContent = ScrollContent("Save Files", canvas, ui.scrollingObjects);
+        ui.upgradeContent = ScrollContent("Upgrades", canvas, ui.scrollingObjects);
+        ui.playersBuildingScrollContent = ScrollContent("Player Buildings", canvas, ui.scrollingObjects);
+        ui.basesScrollContent = ScrollContent("Bases", canvas, ui.scrollingObjects);
+        ui.eventElementListContent = ScrollContent("Event Elements", canvas, ui.scrollingObjects);
         ui.consoleOutput = Add<Text>("Text", Add<RectTransform>("Content", ui.consoleOutputScrollView));
         ui.selectionTarget = Array<Toggle>(4, "Target Mode", canvas);
         ui.selectionPriority = Array<Toggle>(4, "Priority Mode", canvas);
@@ -231,6 +251,11 @@ public static class Scenes
         ui.gameEndDefeat = Add<RectTransform>("Defeat", canvas).gameObject;
         ui.dialogueDisplayMenuButton = Array<Button>(8, "Dialogue Option", canvas);
         foreach (Button b in ui.dialogueDisplayMenuButton) Add<Text>("Text", b.transform);
+        // The panels scale with the UI scale; hiding the display hides the networks and the health bars
+        ui.scaledObjects = new List<GameObject> { ui.folderUINetworks, ui.consoleDisplay, ui.gameEndVictory, ui.gameEndDefeat };
+        foreach (RectTransform r in ui.folderUIBuildings) ui.scaledObjects.Add(r.gameObject);
+        foreach (RectTransform r in ui.menu) ui.scaledObjects.Add(r.gameObject);
+        ui.hiddenObjects = new List<GameObject> { ui.folderUINetworks, game.folderHealthBars.gameObject };
 
         ui.prefabUINetwork = Prefab("UI Network", typeof(RectTransform), typeof(UINetwork));
         ui.prefabUIBuilding = Prefab("UI Building", typeof(RectTransform), typeof(UIBuilding));
@@ -238,6 +263,9 @@ public static class Scenes
         ui.prefabBuildingEditor = Prefab("Building Editor", typeof(RectTransform), typeof(UIBuildingEditor));
         ui.prefabPlayerEditor = Prefab("Player Editor", typeof(RectTransform), typeof(UIPlayerEditor));
         ui.prefabBaseEditor = Prefab("Base Editor", typeof(RectTransform), typeof(UIBaseEditor));
+        UIBaseEditor baseEditor = ui.prefabBaseEditor.GetComponent<UIBaseEditor>();
+        baseEditor.typeDropdown = Add<Dropdown>("Type", baseEditor.transform);
+        baseEditor.typeDropdown.AddOptions(new List<string>(Enum.GetNames(typeof(BaseType))));
         ui.prefabUIElementButton = Prefab("Element Button", typeof(RectTransform), typeof(ElementButton));
         ui.prefabUIBuildingUpgrade = Prefab("Building Upgrade", typeof(RectTransform), typeof(UIBuildingUpgrade));
         UIBuildingUpgrade upgrade = ui.prefabUIBuildingUpgrade.GetComponent<UIBuildingUpgrade>();

@@ -35,7 +35,6 @@ public class EditorTests : Play
     void Aim(Tile t)
     {
         game.cameraPosition.transform.localPosition = new Vector3(4, 0, 4.5f);
-        game.cameraPosition.transform.localRotation = Quaternion.Euler(60, 0, 0);
         game.mainCamera.transform.localPosition = new Vector3(0, 0, -12);
         Input.mousePosition = game.mainCamera.WorldToScreenPoint(t.p);
     }
@@ -249,6 +248,9 @@ public class EditorTests : Play
         Assert.Equal(2, game.players[1].baseSize.Count);
         Assert.True(game.players[1].activeTiles.Count > count);
         UIBaseEditor second = game.ui.basesBases.Last();
+        second.typeDropdown.value = (int)BaseType.Defensive;
+        second.SetType();
+        Assert.Equal((int)BaseType.Defensive, game.players[1].baseType.Last());
         second.sizeInput.text = "1";
         second.SetSize();
         second.RemoveBase();

@@ -22,7 +22,6 @@ public class InputTests : Play
         // The opening "Zoom to player" event's camera move is stopped, so the test places the camera
         game.cameraMoving = game.cameraZooming = false;
         game.cameraPosition.transform.localPosition = new Vector3(4, 0, 4.5f);
-        game.cameraPosition.transform.localRotation = Quaternion.Euler(60, 0, 0);
         game.mainCamera.transform.localPosition = new Vector3(0, 0, -12);
         Input.mousePosition = new Vector3(960, 540, 0);
     }
@@ -88,6 +87,9 @@ public class InputTests : Play
     public void WasdMovesAndScrollZoomsTheCamera()
     {
         Level();
+        // The level opens looking down on the map: the screen's middle is over a tile
+        Frames(1);
+        Assert.NotNull(game.currentTile);
         Transform pivot = game.cameraPosition.transform;
         Input.SetKey(KeyCode.W, true);
         Input.SetKey(KeyCode.D, true);
@@ -103,6 +105,9 @@ public class InputTests : Play
         Input.SetAxis("Mouse ScrollWheel", 50);
         Frames(1);
         Assert.Equal(-5, game.mainCamera.transform.localPosition.z);
+        // Scroll views scroll at zoom speed / 50
+        game.ui.SetZoomSpeed("50");
+        Assert.Equal(3, game.ui.scrollingObjects[0].scrollSensitivity);
     }
 
     [Fact]
@@ -208,10 +213,12 @@ public class InputTests : Play
         Press(KeyCode.U);
         Press(KeyCode.U, KeyCode.LeftShift);
         Assert.Equal(1.25f, game.settings.uiScale);
+        Assert.Equal(1.25f, game.ui.scaledObjects[0].transform.localScale.x);
         Press(KeyCode.H);
         Assert.False(game.settings.hideDisplay);
         Press(KeyCode.H, KeyCode.LeftShift);
         Assert.True(game.settings.hideDisplay);
+        Assert.False(game.ui.hiddenObjects[0].activeSelf);
         Press(KeyCode.Escape);
         Assert.Equal(0, game.ui.menuShowing);
         Press(KeyCode.Escape);

@@ -416,6 +416,7 @@ public class MenuTests : Play
 
         Press(KeyCode.U);
         Assert.Equal("1.25", Saved("uiScale"));
+        Assert.Equal(1.25f, menu.scaledObjects[0].transform.localScale.x);
         Press(KeyCode.U, KeyCode.LeftShift);
         Assert.Equal(1, menu.settings.uiScale);
         Press(KeyCode.H);
