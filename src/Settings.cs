@@ -139,15 +139,15 @@ public class Settings : MonoBehaviour
     }
 
     /// <summary>
-    /// Both lists grow together so index m is always valid in each; new missions start at 0. A
-    /// negative m throws.
+    /// Both lists grow together so index m is always valid in each; new missions start at -1 (not
+    /// won, below Easy) completed and 0 tech shown. A negative m throws.
     /// </summary>
     public void SetCampaignProgress(int m, int d, int t, bool save = false)
     {
         while(campaignTechShownDifficulty.Count <= m)
         {
             campaignTechShownDifficulty.Add(0);
-            campaignCompletedDifficulty.Add(0);
+            campaignCompletedDifficulty.Add(-1);
         }
 
         bool changed = false;

@@ -57,11 +57,24 @@ public class CampaignTests : Play
     }
 
     [Fact]
+    public void ASubMissionsEnemyHoldsTheTechItGives()
+    {
+        // Mission 9.1, won before at Hard: its enemy has the lasers' fourth upgrade, twice their range
+        File.WriteAllText(Documents("Campaign.xml"), "<Data><Missions><Mission i=\"15\" d=\"3\" t=\"0\"/></Missions></Data>");
+        Game game = PlayMission(OpenMenu(3), 31);
+        Player ai = game.players[1];
+        Assert.Equal((15, true, true, true), (game.missionID, ai.buildingAvailable[4], ai.upgrades[19].available, ai.upgrades[19].unlocked));
+        Assert.Equal(2 * game.buildingData[4].range, ai.buildingData[4].range);
+    }
+
+    [Fact]
     public void WinningRecordsTheMissionAtTheDifficultyAndTheGlobeOpensItsNeighbours()
     {
-        Menu menu = OpenMenu(2);
+        // A later mission won at Hard leaves the missions before it not won at Easy
+        File.WriteAllText(Documents("Campaign.xml"), "<Data><Missions><Mission i=\"15\" d=\"3\" t=\"0\"/></Missions></Data>");
+        Menu menu = OpenMenu(0);
         Game game = PlayMission(menu, 12);
-        Assert.Equal(2, game.campaignDifficulty);
+        Assert.Equal(0, game.campaignDifficulty);
         for (int p = 1; p < game.playerCount; p++)
             foreach (Tile t in game.players[p].activeTiles.ToArray())
                 t.Destroy(true);
@@ -69,7 +82,7 @@ public class CampaignTests : Play
         Assert.True(game.gameEnded && game.ui.gameEndVictory.activeSelf);
         XmlDocument doc = new XmlDocument();
         doc.Load(Documents("Campaign.xml"));
-        Assert.Equal("2", doc.SelectSingleNode("/Data/Missions/Mission[@i='0']/@d").Value);
+        Assert.Equal("0", doc.SelectSingleNode("/Data/Missions/Mission[@i='0']/@d").Value);
 
         // Continue goes back to the Campaign tab: mission 0 is completed, the missions next to it are
         // available, one with no completed neighbour is not and its panel stays closed
