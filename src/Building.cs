@@ -128,7 +128,10 @@ public class Building : MonoBehaviour
         }
         catch (Exception e)
         {
-            game.ui.console.HandleException(e, this);
+            if (game != null)
+                game.ui.console.HandleException(e, this);
+            else
+                Debug.LogException(e, this);
         }
     }
 
@@ -223,7 +226,7 @@ public class Building : MonoBehaviour
         }
 
         foreach(Transform t in panels)
-            t.rotation = Quaternion.Euler(angle, 0, 0);
+            t.localRotation = Quaternion.Euler(angle, 0, 0);
     }
 
     void ManageShield()

@@ -73,9 +73,8 @@ public class Event
             // The EventElement definition is shared by reference; only the var strings are copied
             // into new arrays.
             copy.triggers.Add(new Element("Trigger", e.eventElement));
-            // Assumes every source element has an EventElement set; an unset one leaves var null
-            // and this loop throws.
-            for (int i = 0; i < e.var.Length; i++)
+            // An element whose type is not chosen yet has no var, and its copy none either.
+            for (int i = 0; e.var != null && i < e.var.Length; i++)
             {
                 copy.triggers[copy.triggers.Count - 1].var[i] = e.var[i];
             }
@@ -84,7 +83,7 @@ public class Event
         foreach (Element e in actions)
         {
             copy.actions.Add(new Element("Action", e.eventElement));
-            for (int i = 0; i < e.var.Length; i++)
+            for (int i = 0; e.var != null && i < e.var.Length; i++)
             {
                 copy.actions[copy.actions.Count - 1].var[i] = e.var[i];
             }

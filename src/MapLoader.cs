@@ -91,9 +91,9 @@ public static class MapLoader
         game.mapGenerationHexagon = GetBool(node, "mapGenerationHexagon", true);
         game.mapGenerationIsland = GetBool(node, "mapGenerationIsland", false);
         game.mapGenerationEnvironmentObjects = GetInt(node, "mapGenerationEnvironmentObjects", 4);
-        game.mapGenerationMetalFrequency = GetInt(node, "mapGenerationMetalFrequency", 10);
-        game.mapGenerationSteamFrequency = GetInt(node, "mapGenerationSteamFrequency", 5);
-        game.mapGenerationRockFrequency = GetInt(node, "mapGenerationRockFrequency", 0);
+        game.mapGenerationMetalFrequency = GetFloat(node, "mapGenerationMetalFrequency", 10);
+        game.mapGenerationSteamFrequency = GetFloat(node, "mapGenerationSteamFrequency", 5);
+        game.mapGenerationRockFrequency = GetFloat(node, "mapGenerationRockFrequency", 0);
         game.mapGenerationRivers = GetInt(node, "mapGenerationRivers", 0);
         game.mapGenerationRiverSize = GetInt(node, "mapGenerationRiverSize", 1);
         game.mapGenerationMountains = GetInt(node, "mapGenerationMountains", 0);
@@ -119,6 +119,7 @@ public static class MapLoader
         if (xmlNodeList1.Count != game.playerCount)
         {
             game.ui.console.Output("Load Error: Invalid number of player records: " + xmlNodeList1.Count + "/" + game.playerCount, game.ui.console.consoleColor4);
+            Time.timeScale = timeScale;
             return false;
         }
         foreach (XmlNode xmlNode1 in xmlNodeList1)
@@ -186,6 +187,7 @@ public static class MapLoader
             if (cx < 0 || cx > game.mapX + 1 || (cz < 0 || cz > game.mapZ + 1))
             {
                 game.ui.console.Output("Load Error: Invalid tile location: " + cx + "," + cz + " with map size " + game.mapX + "," + game.mapZ, game.ui.console.consoleColor4);
+                Time.timeScale = timeScale;
                 return false;
             }
 
@@ -222,6 +224,7 @@ public static class MapLoader
             if (cx < 0 || cx > game.mapX + 1 || (cz < 0 || cz > game.mapZ + 1))
             {
                 game.ui.console.Output("Load Error: Invalid tile location: " + cx + "," + cz + " with map size " + game.mapX + "," + game.mapZ, game.ui.console.consoleColor4);
+                Time.timeScale = timeScale;
                 return false;
             }
             Tile tile = game.tiles[cx, cz];

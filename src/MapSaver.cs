@@ -312,6 +312,8 @@ public static class MapSaver {
 			e.SetAttribute ("log", evnt.log.ToString ());
 			XmlElement triggers = doc.CreateElement (localName, "Triggers", localName);
 			foreach (Element element in evnt.triggers) {
+				// An element whose type is not chosen yet holds nothing to save
+				if (element.eventElement == null) continue;
 				XmlElement t = doc.CreateElement ("Trigger");
 				t.SetAttribute ("id", element.eventElement.id.ToString ());
 				XmlElement vars = doc.CreateElement ("Variables");
@@ -332,6 +334,7 @@ public static class MapSaver {
 			// was already appended above, so replacing the reference does not lose it.
 			triggers = doc.CreateElement (localName, "Actions", localName);
 			foreach (Element element in evnt.actions) {
+				if (element.eventElement == null) continue;
 				XmlElement t = doc.CreateElement ("Action");
 				t.SetAttribute ("id", element.eventElement.id.ToString ());
 				XmlElement vars = doc.CreateElement ("Variables");
@@ -358,10 +361,8 @@ public static class MapSaver {
 		} else {
 			path = FileManager.BuildLevelFilePath (FileManager.GetFolderSaves (), fileName);
 		}
-		// The message is output before doc.Save runs, so it appears even if writing the file then
-		// throws.
-		game.ui.console.Output("Game saved to " + path, game.ui.console.consoleColor1);
 		doc.Save(path);
+		game.ui.console.Output("Game saved to " + path, game.ui.console.consoleColor1);
 	}
 		
 	/// <summary>

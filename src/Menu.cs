@@ -883,6 +883,7 @@ public class Menu : MonoBehaviour
                 if (selectedMission.completed) planet.planetTiles[tileID].color = 10;
                 else if (selectedMission.finalized) planet.planetTiles[tileID].color = 9;
                 else planet.planetTiles[tileID].color = 8;
+                planet.planetTiles[tileID].ResetMesh();
 
                 ShowEditorMenu(-1);
                 planet.saveEditorMissionData();

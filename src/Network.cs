@@ -209,7 +209,7 @@ public class Network{
     energyProduction = newEnergyProduction;
     // Only the per-second rates are refreshed on this path; storage, usage and energyPenalty keep
     // their last values.
-    if(noProduction){ return; }
+    if(noProduction){ game.profiler.ScriptEnd("Network.UpdateResources"); return; }
     newEnergyProduction *= Time.deltaTime;
     newMetalProduction *= Time.deltaTime;
     // Add production amounts to storage

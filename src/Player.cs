@@ -330,9 +330,8 @@ public class Player
 			}
 			if (rechoose.Count > 0)
 			{
-				// Random.Range with ints excludes the upper bound, so the last candidate is never
-				// chosen unless it is the only one.
-				Upgrade u = rechoose[Random.Range(0, rechoose.Count - 1)];
+				// Random.Range with ints excludes the upper bound, so any candidate may be chosen.
+				Upgrade u = rechoose[Random.Range(0, rechoose.Count)];
 				u.unlocked = false;
 				technologySpent -= u.cost;
 				UpdateBuildingDataUpgrades();
@@ -597,6 +596,9 @@ public class Player
 				nextBuilding = b;
 				nextBuildingSearchType = scoring;
 			}
+			// A deferred building that can no longer be placed at all is dropped
+			else if (b == nextBuilding)
+				nextBuilding = -1;
 		}
 		
 		// Map Generation Mode - only build on first network - faster operations & some filters removed
@@ -721,7 +723,7 @@ public class Player
 				}
 			}
 			if (potential.Count > 0)
-				targetUpgrade = potential[Random.Range(0, potential.Count - 1)].id;
+				targetUpgrade = potential[Random.Range(0, potential.Count)].id;
 		}
 	}
 

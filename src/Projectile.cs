@@ -36,9 +36,9 @@ public class Projectile : MonoBehaviour
             target = tileTarget.p + new Vector3(0, tileTarget.building.hitboxHeight * 0.5f, 0);
 
         // Turn rate falls with launch distance so far shots arc gently, e.g. 5 tiles gives 130
-        // degrees per second; beyond 18 tiles it goes negative.
+        // degrees per second; from 17 tiles on it stays at 10, so a far missile still homes.
         if(type == 2)
-            missleAngle = 180 - Game.GetTileDistance(t.cc, t2.cc) * 10;
+            missleAngle = Mathf.Max(10, 180 - Game.GetTileDistance(t.cc, t2.cc) * 10);
 
         if (playSound) game.CreateSoundEffect(soundID1, transform.position);
         if (audioSource != null) audioSource.volume = game.settings.effectsVolume / 100f * 0.2f;
@@ -179,6 +179,9 @@ public class Projectile : MonoBehaviour
     /// </summary>
     public void Destroy(bool playSound = true)
     {
+        // The object goes at the end of the frame; disabled, it is destroyed once and Update stops
+        if (!enabled) return;
+        enabled = false;
         game.CreateExplosion(explosionID, transform.position + new Vector3(0, 0.1f, 0));
         if (playSound) game.CreateSoundEffect(soundID2, transform.position);
         // Removal from the tile list must happen before the object is gone, or the tile keeps a

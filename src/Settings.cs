@@ -100,11 +100,11 @@ public class Settings : MonoBehaviour
         mapGenerationHexagon = GetBool(node, "mapGenerationHexagon", true);
         mapGenerationIsland = GetBool(node, "mapGenerationIsland", false);
         mapGenerationEnvironmentObjects = GetInt(node, "mapGenerationEnvironmentObjects", 4);
-        // Frequencies are saved from floats and read back as ints, so a fractional value like 2.5
-        // fails int.Parse.
-        mapGenerationMetalFrequency = GetInt(node, "mapGenerationMetalFrequency", 10);
-        mapGenerationSteamFrequency = GetInt(node, "mapGenerationSteamFrequency", 5);
-        mapGenerationRockFrequency = GetInt(node, "mapGenerationRockFrequency", 0);
+        // Frequencies are saved from floats and read back as floats, so a fractional value like 2.5
+        // keeps its fraction.
+        mapGenerationMetalFrequency = GetFloat(node, "mapGenerationMetalFrequency", 10);
+        mapGenerationSteamFrequency = GetFloat(node, "mapGenerationSteamFrequency", 5);
+        mapGenerationRockFrequency = GetFloat(node, "mapGenerationRockFrequency", 0);
         mapGenerationRivers = GetInt(node, "mapGenerationRivers", 0);
         mapGenerationRiverSize = GetInt(node, "mapGenerationRiverSize", 1);
         mapGenerationMountains = GetInt(node, "mapGenerationMountains", 0);

@@ -1089,14 +1089,14 @@ public class Tile
         if (!foliageOnly)
         {
             //Rock
-            Random.InitState(game.mapGenerationSeed * 91288 + (int)((x * z * game.mapGenerationScale) * 42f) * 42);
+            Random.InitState(game.mapGenerationSeed * 91288 + (int)(((x * 100 + z) * game.mapGenerationScale) * 42f) * 42);
             if (Random.value < (game.mapGenerationRockFrequency / 100f) && t > 0) //Not Water
             {
                 AddBuilding(-1, 14, true);
             }
 
             //Metal
-            Random.InitState(game.mapGenerationSeed * 10000 + (int)((x * z * game.mapGenerationScale) * 100f) * 100);
+            Random.InitState(game.mapGenerationSeed * 10000 + (int)(((x * 100 + z) * game.mapGenerationScale) * 100f) * 100);
             // Metal and steam are exclusive, and metal takes priority.
             hasMetal = t > 1 && Random.value < (game.mapGenerationMetalFrequency / 100f); //Not Water / Sand
             hasSteam = t > 1 && !hasMetal && Random.value < (game.mapGenerationSteamFrequency / 100f);
@@ -1299,7 +1299,7 @@ public class Tile
         {
             smokeObject = Object.Instantiate(game.prefabSmoke[0], building.transform.position + Vector3.up * building.constructionHeight / 2, Quaternion.Euler(-70, 0, 0), buildingObject.transform);
         }
-        else if (health > buildingData.maxHealth * 0.5f && smokeObject != null)
+        else if (health >= buildingData.maxHealth * 0.8f && smokeObject != null)
         {
             GameObject.Destroy(smokeObject);
             smokeObject = null;
@@ -1322,8 +1322,8 @@ public class Tile
         if (buildingID > -1)
         {
             shockedTimeRemaining = time;
+            shocked = true;
         }
-        shocked = true;
     }
 
     /// <summary>

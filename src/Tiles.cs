@@ -120,11 +120,11 @@ public class TilePreview{
         }
         // Each pass reseeds from the map seed and tile coordinates, so regenerating a tile gives
         // the same rocks, deposits and scenery.
-        Random.InitState(game.mapGenerationSeed * 91288 + (int)(x * z * game.mapGenerationScale * 42) * 42);
+        Random.InitState(game.mapGenerationSeed * 91288 + (int)((x * 100 + z) * game.mapGenerationScale * 42) * 42);
         if(Random.value < game.mapGenerationRockFrequency / 100f && t > 0){
             AddBuilding(-1, 14, true);
         }
-        Random.InitState(game.mapGenerationSeed * 10000 + (int)(x * z * game.mapGenerationScale * 100) * 100);
+        Random.InitState(game.mapGenerationSeed * 10000 + (int)((x * 100 + z) * game.mapGenerationScale * 100) * 100);
         hasMetal = t > 1 && Random.value < game.mapGenerationMetalFrequency / 100f;
         // Steam is only rolled when there is no metal, so a tile never gets both.
         hasSteam = t > 1 && !hasMetal && Random.value < game.mapGenerationSteamFrequency / 100f;
@@ -193,9 +193,7 @@ public class TilePreview{
             foreach(GameObject g in environmentObjects){
                 Object.Destroy(g);
             }
-            // This leaves the list null. GenerateObjects checks for null before clearing and then
-            // makes a new list.
-            environmentObjects = null;
+            environmentObjects.Clear();
         }
         foreach(MeshRenderer mr in buildingObject.GetComponentsInChildren<MeshRenderer>()){
             mr.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;

@@ -3377,10 +3377,11 @@ public class UI : MonoBehaviour
                     }
                     else
                     {
-                        // If several upgrades match, the description of the last one is kept.
+                        // The upgrade id counts from 1 (I to IV), the upgrade index from 0. If several
+                        // upgrades match, the description of the last one is kept.
                         foreach (Upgrade u in game.upgrades)
                         {
-                            if (u.buildingID == dialogueBuildingID[0] && u.index == dialogueUpgradeID[0])
+                            if (u.buildingID == dialogueBuildingID[0] && u.index == dialogueUpgradeID[0] - 1)
                             {
                                 dialogueDisplayTechnologyText.text = u.GetDescription();
                             }

@@ -49,7 +49,7 @@ public class UIBuildingEditor : MonoBehaviour
 		int newValue;
 		if (int.TryParse(densityInput.text, out newValue))
 		{
-			if (game.mapZ != newValue)
+			if (Mathf.RoundToInt(game.player.aiBuildingBuildWeight[bid] * 100) != newValue)
 			{
 				game.ui.SetPlayerBuildingDensity(bid, newValue / 100.0f);
 			}

@@ -281,9 +281,14 @@ public class EditorTests : Play
         game.ui.AddElement("Trigger");
         ChooseElement("Trigger", 0, "Player - Networks", "x");
         Assert.Equal("", game.ui.currentElement.var[0]);
+        // A trigger whose type is not chosen yet is copied as it is, and left out of a save
+        game.ui.AddElement("Trigger");
         game.ui.CopyEvent();
         Assert.Equal(5, game.events.events.Count);
         Assert.Equal(2, game.events.events[4].actions.Count);
+        Assert.Null(game.events.events[4].triggers[1].var);
+        game.ui.SaveEditorMap(true);
+        Assert.Single(new System.Xml.XmlDocument { InnerXml = File.ReadAllText(Documents("Editor/Hills.xml")) }.SelectNodes("/Data/Events/Event[5]/Triggers/Trigger"));
         game.ui.DeleteEvent();
         Assert.Equal(4, game.events.events.Count);
         Assert.Equal(3, game.ui.eventsDropdown.value);

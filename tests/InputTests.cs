@@ -164,8 +164,8 @@ public class InputTests : Play
     {
         Level();
         Tile terminal = game.player.activeTiles.First(t => t.buildingID == 0);
-        List<Tile> near = terminal.adjacentTiles.Where(t => t.y > 0 && t.tileData.isLand && t.buildingID == -1 && !t.hasMetal && !t.hasSteam).ToList();
-        Tile a = near[0], b = near[1];
+        System.Func<Tile, bool> free = t => t.y > 0 && t.tileData.isLand && t.buildingID == -1 && !t.hasMetal && !t.hasSteam;
+        Tile a = terminal.adjacentTiles.First(free), b = a.adjacentTiles.First(free);
         Tile far = game.tiles.Cast<Tile>().First(t => t.y > 0 && t.tileData.isLand && t.buildingID == -1 && !t.hasMetal && !t.hasSteam && Game.GetTileDistance(t.cc, a.cc) > 3);
         Tile enemy = Turret(1);
         foreach (Tile t in new[] { a, b, far }) t.AddBuilding(0, 3, true);

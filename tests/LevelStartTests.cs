@@ -58,6 +58,9 @@ public class LevelStartTests : Play
         Skirmish(12, 7, 2);
         Load("Level");
         string map = Map(Find<Game>());
+        // Deposits are rolled per tile: tiles with swapped coordinates do not all share them
+        Tile[,] tiles = Find<Game>().tiles;
+        Assert.Contains(tiles.Cast<Tile>(), t => t.x < t.z && t.t > 1 && tiles[t.z, t.x].t > 1 && t.hasMetal != tiles[t.z, t.x].hasMetal);
         Load("Level");
         Assert.Equal(map, Map(Find<Game>()));
         Find<Game>().settings.mapGenerationSeed = 8;

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Xml;
 using UnityEngine;
 using Xunit;
 
@@ -94,6 +95,20 @@ public class SaveTests : Play
 
         game.ui.saveloadInput.text = "Game 2";
         game.ui.SaveGame();
+        // A save that lacks a player record is refused, in the level and at the Level start, and
+        // time runs on
+        XmlDocument doc = new XmlDocument();
+        doc.Load(Documents("Saves/Game 2.xml"));
+        XmlNode player = doc.SelectSingleNode("/Data/Players/Player");
+        player.ParentNode.RemoveChild(player);
+        doc.Save(Documents("Saves/Game 2.xml"));
+        game.ui.LoadGame();
+        Load("Level");
+        game = Find<Game>();
+        Assert.Contains("Load Error: Invalid number of player records: 1/2", game.ui.consoleOutput.text);
+        Assert.Equal(1, Time.timeScale);
+        Frames(50);
+        game.ui.saveloadInput.text = "Game 2";
         game.ui.DeleteGame();
         Assert.Equal("Are you sure you want to delete this save file?", game.ui.confirmationText.text);
         game.ui.ConfirmationAction(1);

@@ -42,6 +42,9 @@ public class SimulationTests : Play
         Game game = Level();
         Player ai = game.players[1];
         int count = ai.activeTiles.Count;
+        // A deferred building that can no longer be placed at all does not hold up the rest
+        ai.nextBuilding = 13;
+        ai.buildingAvailable[13] = false;
         Frames(1000);
         Tile built = ai.activeTiles[count];
         Assert.True(built.player == 1 && built.playerTerritory[1] && ai.networks.Any(n => n.activeTiles.Contains(built)));
@@ -57,6 +60,12 @@ public class SimulationTests : Play
         Game game = Level();
         Tile terminal = game.tiles[9, 5];
         Tile laser = game.tiles[6, 5];
+        // A shock on empty ground leaves nothing behind: a building put there later is built
+        Tile ground = game.player.networks[0].emptyTiles.First(t => t.tileData.isLand && !t.hasMetal && !t.hasSteam);
+        ground.DamageShock(3);
+        ground.AddBuilding(0, 10);
+        Frames(1);
+        Assert.True(ground.constructionTimeRemaining < game.buildingData[10].constructionTime);
         Assert.Equal(1, terminal.player);
         // Player 1 builds nothing that could stand in the line of fire
         game.players[1].rebuildOnly = true;
@@ -223,6 +232,12 @@ public class SimulationTests : Play
         Frames(1);
         Assert.False(e.active);
         Assert.Equal("Built", game.ui.dialogueDisplayMessagesText.text);
+        // A technology dialogue shows the upgrade that its title names
+        AddEvent(game, (35, new[] { "4", "1" }));
+        Frames(1);
+        game.ui.ShowNextDialogue();
+        Assert.Equal("Laser I", game.ui.dialogueDisplayTechnologyTitle.text);
+        Assert.Equal(game.upgrades.Single(u => u.buildingID == 4 && u.index == 0).GetDescription(), game.ui.dialogueDisplayTechnologyText.text);
 
         // "Zoom to player" moves the camera to player 0's network over 2 s
         Frames(100);

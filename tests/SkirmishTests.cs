@@ -81,6 +81,12 @@ public class SkirmishTests : Play
         preview.editorMetalInput.text = "2.5";
         preview.SetMetalUI("UI");
         Assert.Equal("10", preview.editorMetalInput.text);
+        // A frequency with a fraction in the settings file is read back
+        Settings settings = Find<Settings>();
+        settings.mapGenerationRockFrequency = 2.5f;
+        settings.SaveData();
+        settings.LoadData();
+        Assert.Equal(2.5f, settings.mapGenerationRockFrequency);
     }
 
     [Fact]
