@@ -42,12 +42,7 @@ public class EditorTests : Play
     void Paint(Tile t, params KeyCode[] held)
     {
         Aim(t);
-        foreach (KeyCode k in held) Input.SetKey(k, true);
-        Input.SetMouseButton(0, true);
-        Frames(1);
-        Input.SetMouseButton(0, false);
-        foreach (KeyCode k in held) Input.SetKey(k, false);
-        Frames(1);
+        Click(Input.mousePosition, held);
     }
 
     void ChooseElement(string type, int i, string name, string value)

@@ -28,13 +28,7 @@ public class InputTests : Play
 
     void Click(Tile t, params KeyCode[] held)
     {
-        Input.mousePosition = game.mainCamera.WorldToScreenPoint(t.p);
-        foreach (KeyCode k in held) Input.SetKey(k, true);
-        Input.SetMouseButton(0, true);
-        Frames(1);
-        Input.SetMouseButton(0, false);
-        foreach (KeyCode k in held) Input.SetKey(k, false);
-        Frames(1);
+        Click(game.mainCamera.WorldToScreenPoint(t.p), held);
     }
 
     // An empty land tile without metal or steam, inside or outside player 0's territory

@@ -32,11 +32,7 @@ public class MenuTests : Play
         Vector3[] v = t.meshFilter.mesh.vertices;
         Vector3 p = t.transform.TransformPoint((v[0] * 2 + v[1] + v[2]) / 4);
         menu.cameraPosition.transform.rotation = Quaternion.LookRotation(-p);
-        Input.mousePosition = Camera.main.WorldToScreenPoint(p);
-        Input.SetMouseButton(0, true);
-        Frames(1);
-        Input.SetMouseButton(0, false);
-        Frames(1);
+        Click(Camera.main.WorldToScreenPoint(p));
     }
 
     static string Saved(string element)

@@ -53,6 +53,18 @@ public abstract class Play : IDisposable
         return UnityEngine.Object.FindObjectOfType<T>();
     }
 
+    // Mouse button 0 goes down for one frame over the screen point, with the keys held
+    protected static void Click(Vector3 screen, params KeyCode[] held)
+    {
+        Input.mousePosition = screen;
+        foreach (KeyCode k in held) Input.SetKey(k, true);
+        Input.SetMouseButton(0, true);
+        Frames(1);
+        Input.SetMouseButton(0, false);
+        foreach (KeyCode k in held) Input.SetKey(k, false);
+        Frames(1);
+    }
+
     protected static void Press(KeyCode key, params KeyCode[] held)
     {
         foreach (KeyCode k in held) Input.SetKey(k, true);
