@@ -149,6 +149,9 @@ public class LOS
                     // lower than 2.
                     for(int j = 0; j < d[i].Count; j++)
                     {
+                        // Past the map's edge there is no tile to block the line
+                        if (game.GetTileFromCC(tiles[i][j] + start) == null)
+                            continue;
                         los &= (game.GetTileFromCC(tiles[i][j] + start).y < startHeight + (slope * (d[i][j] - 0.5f)));
                         los &= (game.GetTileFromCC(tiles[i][j] + start).y < startHeight + (slope * (d[i][j] + 0.5f)));
                     }

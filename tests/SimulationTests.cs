@@ -95,6 +95,13 @@ public class SimulationTests : Play
         // The debris sinks and goes after 15 s
         Frames(760);
         Assert.False(terminal.hasDebris || game.activeDebrisTiles.Contains(terminal));
+        // A cannon on land at the map's edge sees along it, past the tiles the map lacks
+        Tile edge = game.tiles[4, 0];
+        edge.SetY(2, 1);
+        game.tiles[5, 0].SetY(1, 1);
+        game.tiles[6, 0].SetY(1, 1);
+        edge.AddBuilding(0, 3, true);
+        Assert.Contains(game.tiles[6, 0], edge.los);
     }
 
     [Fact]
