@@ -296,7 +296,7 @@ public class Events {
             case 38:
                 //can't do this if they don't have a network or their network is eliminated
                 if (game.players[int.Parse(a.var[0])].networks != null && game.players[int.Parse(a.var[0])].networks.Count > 0) {
-                    //locate the center of the first player network - approximation ref #c13
+                    //locate the center of the first player network - approximation
                     float avgX = 0;
                     float avgZ = 0;
                     foreach (Tile t in game.players[int.Parse(a.var[0])].networks[0].tiles) {

@@ -72,8 +72,7 @@ public static class MapLoader
         game.playerCount = GetInt(node, "playerCount", 0);
         if (game.gameMode != "Editor")
         {
-            string str = GetString(node, "gameMode", "");
-            if (str == "Campaign")
+            if (GetString(node, "gameMode", "") == "Campaign")
                 game.gameMode = "Campaign";
         }
         game.missionID = GetInt(node, "missionID", -1);
@@ -115,60 +114,55 @@ public static class MapLoader
         game.activeTiles = new List<Tile>();
         game.activeDebrisTiles = new List<Tile>();
         game.activeDebrisTilesRemove = new List<Tile>();
-        XmlNodeList xmlNodeList1 = input.SelectNodes("/Data/Players/Player");
-        if (xmlNodeList1.Count != game.playerCount)
+        XmlNodeList playerNodes = input.SelectNodes("/Data/Players/Player");
+        if (playerNodes.Count != game.playerCount)
         {
-            game.ui.console.Output("Load Error: Invalid number of player records: " + xmlNodeList1.Count + "/" + game.playerCount, game.ui.console.consoleColor4);
+            game.ui.console.Output("Load Error: Invalid number of player records: " + playerNodes.Count + "/" + game.playerCount, game.ui.console.consoleColor4);
             Time.timeScale = timeScale;
             return false;
         }
-        foreach (XmlNode xmlNode1 in xmlNodeList1)
+        foreach (XmlNode playerNode in playerNodes)
         {
-            int index1 = GetInt(xmlNode1, "player", 0);
-            game.players[index1].Setup(game, index1, GetInt(xmlNode1, "difficulty", 0));
-            game.players[index1].SetColor(GetFloat(xmlNode1, "colorR", 0.0f), GetFloat(xmlNode1, "colorG", 0.0f), GetFloat(xmlNode1, "colorB", 0.0f));
-            game.players[index1].targetUpgrade = GetInt(xmlNode1, "targetUpgrade", -1);
-            XmlNodeList xmlNodeList2 = xmlNode1.SelectNodes("groups/group");
-            foreach (XmlNode xmlNode2 in xmlNodeList2)
+            int playerIndex = GetInt(playerNode, "player", 0);
+            game.players[playerIndex].Setup(game, playerIndex, GetInt(playerNode, "difficulty", 0));
+            game.players[playerIndex].SetColor(GetFloat(playerNode, "colorR", 0.0f), GetFloat(playerNode, "colorG", 0.0f), GetFloat(playerNode, "colorB", 0.0f));
+            game.players[playerIndex].targetUpgrade = GetInt(playerNode, "targetUpgrade", -1);
+            foreach (XmlNode groupNode in playerNode.SelectNodes("groups/group"))
             {
-                int index2 = GetInt(xmlNode2, "n", 0);
-                XmlNodeList xmlNodeList3 = xmlNode2.SelectNodes("t");
-                foreach (XmlNode xmlNode3 in xmlNodeList3)
-                    game.players[index1].controlGroups[index2].Add(game.GetTileFromC(new Vector3(GetInt(xmlNode3, "x", 0), 0.0f, GetInt(xmlNode3, "z", 0))));
+                int group = GetInt(groupNode, "n", 0);
+                foreach (XmlNode groupTileNode in groupNode.SelectNodes("t"))
+                    game.players[playerIndex].controlGroups[group].Add(game.GetTileFromC(new Vector3(GetInt(groupTileNode, "x", 0), 0.0f, GetInt(groupTileNode, "z", 0))));
             }
-            game.players[index1].baseSize.Clear();
-            game.players[index1].baseType.Clear();
-            XmlNodeList xmlNodeList4 = xmlNode1.SelectNodes("bases/base");
-            foreach (XmlNode xmlNode4 in xmlNodeList4)
+            game.players[playerIndex].baseSize.Clear();
+            game.players[playerIndex].baseType.Clear();
+            foreach (XmlNode baseNode in playerNode.SelectNodes("bases/base"))
             {
-                game.players[index1].baseSize.Add(GetInt(xmlNode4, "size", 1));
-                game.players[index1].baseType.Add(GetInt(xmlNode4, "type", 0));
+                game.players[playerIndex].baseSize.Add(GetInt(baseNode, "size", 1));
+                game.players[playerIndex].baseType.Add(GetInt(baseNode, "type", (int)BaseType.Core));
             }
-            xmlNodeList4 = xmlNode1.SelectNodes("upgrades/u");
-            foreach (XmlNode xmlNode4 in xmlNodeList4)
+            foreach (XmlNode upgradeNode in playerNode.SelectNodes("upgrades/u"))
             {
-                int index2 = GetInt(xmlNode4, "id", 0);
-                game.players[index1].upgrades[index2].available = GetBool(xmlNode4, "a", false);
-                game.players[index1].upgrades[index2].unlocked = GetBool(xmlNode4, "u", false);
+                int upgradeID = GetInt(upgradeNode, "id", 0);
+                game.players[playerIndex].upgrades[upgradeID].available = GetBool(upgradeNode, "a", false);
+                game.players[playerIndex].upgrades[upgradeID].unlocked = GetBool(upgradeNode, "u", false);
             }
-            game.players[index1].UpdateBuildingDataUpgrades();
-            XmlNodeList xmlBuildings = xmlNode1.SelectNodes("buildings/b");
+            game.players[playerIndex].UpdateBuildingDataUpgrades();
+            XmlNodeList xmlBuildings = playerNode.SelectNodes("buildings/b");
             if (type == "Campaign")
-                for (int index2 = 0; index2 < game.players[index1].buildingAvailable.Length; ++index2)
-                    game.players[index1].buildingAvailable[index2] = false;
+                for (int buildingID = 0; buildingID < game.players[playerIndex].buildingAvailable.Length; ++buildingID)
+                    game.players[playerIndex].buildingAvailable[buildingID] = false;
             foreach (XmlNode xmlBuilding in xmlBuildings)
             {
-                int index2 = GetInt(xmlBuilding, "id", 0);
-                game.players[index1].buildingAvailable[index2] = GetBool(xmlBuilding, "a", false);
+                int buildingID = GetInt(xmlBuilding, "id", 0);
+                game.players[playerIndex].buildingAvailable[buildingID] = GetBool(xmlBuilding, "a", false);
             }
-            game.players[index1].UpdateBuildingDataUpgrades();
-            game.players[index1].aiDensity = GetInt(xmlNode1, "aiDensity", 0);
-            game.players[index1].aiBuildDelay = GetFloat(xmlNode1, "aiBuildDelay", 0.0f);
-            game.players[index1].aiBuildDelayRemaining = GetFloat(xmlNode1, "aiBuildDelayRemaining", 0.0f);
-            game.players[index1].rebuildOnly = GetBool(xmlNode1, "rebuildOnly", false);
-            xmlNodeList4 = xmlNode1.SelectNodes("aiBuildingBuildWeights/aiBuildingBuildWeight");
-            foreach (XmlNode xmlNode4 in xmlNodeList4)
-                game.players[index1].aiBuildingBuildWeight[GetInt(xmlNode4, "id", 0)] = GetFloat(xmlNode4, "aiBuildingBuildWeight", 0.0f);
+            game.players[playerIndex].UpdateBuildingDataUpgrades();
+            game.players[playerIndex].aiDensity = GetInt(playerNode, "aiDensity", 0);
+            game.players[playerIndex].aiBuildDelay = GetFloat(playerNode, "aiBuildDelay", 0.0f);
+            game.players[playerIndex].aiBuildDelayRemaining = GetFloat(playerNode, "aiBuildDelayRemaining", 0.0f);
+            game.players[playerIndex].rebuildOnly = GetBool(playerNode, "rebuildOnly", false);
+            foreach (XmlNode weightNode in playerNode.SelectNodes("aiBuildingBuildWeights/aiBuildingBuildWeight"))
+                game.players[playerIndex].aiBuildingBuildWeight[GetInt(weightNode, "id", 0)] = GetFloat(weightNode, "aiBuildingBuildWeight", 0.0f);
         }
         game.currentPlayer = 0;
         if (game.players == null)
@@ -179,11 +173,10 @@ public static class MapLoader
             return false;
         }
         game.player = game.players[game.currentPlayer];
-        XmlNodeList xmlNodeList5 = input.SelectNodes("/Data/Tiles/T");
-        foreach (XmlNode xmlNode5 in xmlNodeList5)
+        foreach (XmlNode tileNode in input.SelectNodes("/Data/Tiles/T"))
         {
-            int cx = GetInt(xmlNode5, "x", -1);
-            int cz = GetInt(xmlNode5, "z", -1);
+            int cx = GetInt(tileNode, "x", -1);
+            int cz = GetInt(tileNode, "z", -1);
             if (cx < 0 || cx > game.mapX + 1 || (cz < 0 || cz > game.mapZ + 1))
             {
                 game.ui.console.Output("Load Error: Invalid tile location: " + cx + "," + cz + " with map size " + game.mapX + "," + game.mapZ, game.ui.console.consoleColor4);
@@ -192,35 +185,32 @@ public static class MapLoader
             }
 
             Tile tile = game.tiles[cx, cz];
-            tile.SetY(GetInt(xmlNode5, "y", -1), GetInt(xmlNode5, "t", -1));
+            tile.SetY(GetInt(tileNode, "y", -1), GetInt(tileNode, "t", -1));
             tile.AddRock(false);
             tile.AddMetal(false);
-            if (GetBool(xmlNode5, "m", false))
+            if (GetBool(tileNode, "m", false))
             {
                 tile.hasMetal = true;
-                tile.metalObject = UnityEngine.Object.Instantiate(game.environmentObjects[1], tile.p, Quaternion.Euler(0.0f, GetFloat(xmlNode5, "mr", 0.0f), 0.0f), game.folderEnvironment.transform);
+                tile.metalObject = UnityEngine.Object.Instantiate(game.environmentObjects[1], tile.p, Quaternion.Euler(0.0f, GetFloat(tileNode, "mr", 0.0f), 0.0f), game.folderEnvironment.transform);
             }
             tile.AddSteam(false);
-            if (GetBool(xmlNode5, "s", false))
+            if (GetBool(tileNode, "s", false))
             {
                 tile.hasSteam = true;
-                tile.steamObject = UnityEngine.Object.Instantiate(game.environmentObjects[4], tile.p, Quaternion.Euler(0.0f, GetFloat(xmlNode5, "sr", 0.0f), 0.0f), game.folderEnvironment.transform);
+                tile.steamObject = UnityEngine.Object.Instantiate(game.environmentObjects[4], tile.p, Quaternion.Euler(0.0f, GetFloat(tileNode, "sr", 0.0f), 0.0f), game.folderEnvironment.transform);
             }
             foreach (GameObject environmentObject in tile.environmentObjects)
                 UnityEngine.Object.Destroy(environmentObject);
             tile.environmentObjects.Clear();
-            XmlNodeList xmlNodeList2 = xmlNode5.SelectNodes("E");
-            foreach (XmlNode xmlNode2 in xmlNodeList2)
-                tile.environmentObjects.Add(UnityEngine.Object.Instantiate(game.environmentObjects[tile.tileData.environmentType], new Vector3(GetFloat(xmlNode2, "x", 0.0f), GetFloat(xmlNode2, "y", 0.0f), GetFloat(xmlNode2, "z", 0.0f)), Quaternion.Euler(0.0f, GetFloat(xmlNode2, "r", 0.0f), 0.0f), game.folderEnvironment.transform));
-            xmlNodeList2 = xmlNode5.SelectNodes("L");
-            foreach (XmlNode xmlNode2 in xmlNodeList2)
-                tile.lastBuildingID[GetInt(xmlNode2, "p", 0)] = GetInt(xmlNode2, "b", 0);
+            foreach (XmlNode environmentNode in tileNode.SelectNodes("E"))
+                tile.environmentObjects.Add(UnityEngine.Object.Instantiate(game.environmentObjects[tile.tileData.environmentType], new Vector3(GetFloat(environmentNode, "x", 0.0f), GetFloat(environmentNode, "y", 0.0f), GetFloat(environmentNode, "z", 0.0f)), Quaternion.Euler(0.0f, GetFloat(environmentNode, "r", 0.0f), 0.0f), game.folderEnvironment.transform));
+            foreach (XmlNode lastBuildingNode in tileNode.SelectNodes("L"))
+                tile.lastBuildingID[GetInt(lastBuildingNode, "p", 0)] = GetInt(lastBuildingNode, "b", 0);
         }
-        xmlNodeList5 = input.SelectNodes("/Data/Tiles/T");
-        foreach (XmlNode xmlNode5 in xmlNodeList5)
+        foreach (XmlNode tileNode in input.SelectNodes("/Data/Tiles/T"))
         {
-            int cx = GetInt(xmlNode5, "x", -1);
-            int cz = GetInt(xmlNode5, "z", -1);
+            int cx = GetInt(tileNode, "x", -1);
+            int cz = GetInt(tileNode, "z", -1);
             if (cx < 0 || cx > game.mapX + 1 || (cz < 0 || cz > game.mapZ + 1))
             {
                 game.ui.console.Output("Load Error: Invalid tile location: " + cx + "," + cz + " with map size " + game.mapX + "," + game.mapZ, game.ui.console.consoleColor4);
@@ -228,85 +218,80 @@ public static class MapLoader
                 return false;
             }
             Tile tile = game.tiles[cx, cz];
-            if (Valid(xmlNode5, "buildingID"))
+            if (Valid(tileNode, "buildingID"))
             {
-                tile.AddBuilding(GetInt(xmlNode5, "player", 0), GetInt(xmlNode5, "buildingID", 0), false);
+                tile.AddBuilding(GetInt(tileNode, "player", 0), GetInt(tileNode, "buildingID", 0), false);
                 tile.constructing = true;
-                tile.constructionTimeRemaining = GetFloat(xmlNode5, "constructionTimeRemaining", 0.0f);
+                tile.constructionTimeRemaining = GetFloat(tileNode, "constructionTimeRemaining", 0.0f);
                 tile.Update();
-                tile.metal = GetFloat(xmlNode5, "metal", 0.0f);
-                tile.energy = GetFloat(xmlNode5, "energy", 0.0f);
-                tile.health = GetFloat(xmlNode5, "health", 0.0f);
-                tile.shield = GetFloat(xmlNode5, "shield", 0.0f);
-                tile.shieldSize = GetFloat(xmlNode5, "shieldSize", 0.0f);
-                tile.healCooldown = GetFloat(xmlNode5, "healCooldown", 0.0f);
-                tile.shockedTimeRemaining = GetFloat(xmlNode5, "shockedTimeRemaining", 0.0f);
+                tile.metal = GetFloat(tileNode, "metal", 0.0f);
+                tile.energy = GetFloat(tileNode, "energy", 0.0f);
+                tile.health = GetFloat(tileNode, "health", 0.0f);
+                tile.shield = GetFloat(tileNode, "shield", 0.0f);
+                tile.shieldSize = GetFloat(tileNode, "shieldSize", 0.0f);
+                tile.healCooldown = GetFloat(tileNode, "healCooldown", 0.0f);
+                tile.shockedTimeRemaining = GetFloat(tileNode, "shockedTimeRemaining", 0.0f);
                 if (tile.player != -1)
-                    tile.playerTerritory[tile.player] = GetBool(xmlNode5, "territory", false);
+                    tile.playerTerritory[tile.player] = GetBool(tileNode, "territory", false);
                 if (game.prefabBuildings[tile.buildingID].GetComponent<Building>().isTurret)
                 {
-                    tile.reloadRemaining = GetFloat(xmlNode5, "reloadRemaining", 0.0f);
-                    tile.roamTime = GetFloat(xmlNode5, "roamTime", 0.0f);
-                    tile.nextCannon = GetInt(xmlNode5, "nextCannon", 0);
-                    if (Valid(xmlNode5, "roamTargetX") && Valid(xmlNode5, "roamTargetZ"))
-                        tile.roamTarget = game.tiles[GetInt(xmlNode5, "roamTargetX", 0), GetInt(xmlNode5, "roamTargetZ", 0)];
-                    if (Valid(xmlNode5, "weaponTargetX") && Valid(xmlNode5, "weaponTargetZ"))
-                        tile.weaponTarget = game.tiles[GetInt(xmlNode5, "weaponTargetX", 0), GetInt(xmlNode5, "weaponTargetZ", 0)];
-                    tile.building.turretRotate1.transform.Rotate(new Vector3(0.0f, GetFloat(xmlNode5, "rotation1", 0.0f), 0.0f));
-                    tile.building.turretRotate2.transform.Rotate(new Vector3(0.0f, 0.0f, GetFloat(xmlNode5, "rotation2", 0.0f)));
+                    tile.reloadRemaining = GetFloat(tileNode, "reloadRemaining", 0.0f);
+                    tile.roamTime = GetFloat(tileNode, "roamTime", 0.0f);
+                    tile.nextCannon = GetInt(tileNode, "nextCannon", 0);
+                    if (Valid(tileNode, "roamTargetX") && Valid(tileNode, "roamTargetZ"))
+                        tile.roamTarget = game.tiles[GetInt(tileNode, "roamTargetX", 0), GetInt(tileNode, "roamTargetZ", 0)];
+                    if (Valid(tileNode, "weaponTargetX") && Valid(tileNode, "weaponTargetZ"))
+                        tile.weaponTarget = game.tiles[GetInt(tileNode, "weaponTargetX", 0), GetInt(tileNode, "weaponTargetZ", 0)];
+                    tile.building.turretRotate1.transform.Rotate(new Vector3(0.0f, GetFloat(tileNode, "rotation1", 0.0f), 0.0f));
+                    tile.building.turretRotate2.transform.Rotate(new Vector3(0.0f, 0.0f, GetFloat(tileNode, "rotation2", 0.0f)));
                 }
                 tile.DamageBuilding(0.0f);
                 if (tile.isShield)
                     tile.ManageShield();
-                tile.modeTarget = GetInt(xmlNode5, "modeTarget", 3);
-                tile.modePriority = GetInt(xmlNode5, "modePriority", 0);
+                tile.modeTarget = GetInt(tileNode, "modeTarget", 3);
+                tile.modePriority = GetInt(tileNode, "modePriority", 0);
                 if (tile.shockedTimeRemaining > 0.0f)
                     tile.shocked = true;
             }
         }
-        XmlNodeList xmlNodeList6 = input.SelectNodes("/Data/Projectiles/P");
-        foreach (XmlNode xmlNode in xmlNodeList6)
+        foreach (XmlNode projectileNode in input.SelectNodes("/Data/Projectiles/P"))
         {
-            GameObject gameObject = UnityEngine.Object.Instantiate(game.prefabProjectiles[GetInt(xmlNode, "type", 0)], new Vector3(GetFloat(xmlNode, "x", 0.0f), GetFloat(xmlNode, "y", 0.0f), GetFloat(xmlNode, "z", 0.0f)), new Quaternion(GetFloat(xmlNode, "rx", 0.0f), GetFloat(xmlNode, "ry", 0.0f), GetFloat(xmlNode, "rz", 0.0f), GetFloat(xmlNode, "rw", 0.0f)), game.folderProjectiles.transform);
-            Projectile component = gameObject.GetComponent<Projectile>();
-            component.Setup(game, GetInt(xmlNode, "player", -1), game.tiles[GetInt(xmlNode, "tileX", 0), GetInt(xmlNode, "tileZ", 0)], game.tiles[GetInt(xmlNode, "tileTargetX", 0), GetInt(xmlNode, "tileTargetZ", 0)], GetFloat(xmlNode, "damage", 0.0f), GetFloat(xmlNode, "range", 0.0f), true);
-            component.style = GetInt(xmlNode, "style", 0);
-            component.speed = GetFloat(xmlNode, "speed", 0.0f);
-            component.range = GetFloat(xmlNode, "range", 0.0f);
-            component.target = new Vector3(GetFloat(xmlNode, "targetX", 0.0f), GetFloat(xmlNode, "targetY", 0.0f), GetFloat(xmlNode, "targetZ", 0.0f));
-            component.distance = GetFloat(xmlNode, "distance", 0.0f);
-            component.missleAngle = GetFloat(xmlNode, "missleAngle", 0.0f);
-            component.health = GetFloat(xmlNode, "health", 0.0f);
+            GameObject projectileObject = UnityEngine.Object.Instantiate(game.prefabProjectiles[GetInt(projectileNode, "type", 0)], new Vector3(GetFloat(projectileNode, "x", 0.0f), GetFloat(projectileNode, "y", 0.0f), GetFloat(projectileNode, "z", 0.0f)), new Quaternion(GetFloat(projectileNode, "rx", 0.0f), GetFloat(projectileNode, "ry", 0.0f), GetFloat(projectileNode, "rz", 0.0f), GetFloat(projectileNode, "rw", 0.0f)), game.folderProjectiles.transform);
+            Projectile projectile = projectileObject.GetComponent<Projectile>();
+            projectile.Setup(game, GetInt(projectileNode, "player", -1), game.tiles[GetInt(projectileNode, "tileX", 0), GetInt(projectileNode, "tileZ", 0)], game.tiles[GetInt(projectileNode, "tileTargetX", 0), GetInt(projectileNode, "tileTargetZ", 0)], GetFloat(projectileNode, "damage", 0.0f), GetFloat(projectileNode, "range", 0.0f), true);
+            projectile.style = GetInt(projectileNode, "style", 0);
+            projectile.speed = GetFloat(projectileNode, "speed", 0.0f);
+            projectile.range = GetFloat(projectileNode, "range", 0.0f);
+            projectile.target = new Vector3(GetFloat(projectileNode, "targetX", 0.0f), GetFloat(projectileNode, "targetY", 0.0f), GetFloat(projectileNode, "targetZ", 0.0f));
+            projectile.distance = GetFloat(projectileNode, "distance", 0.0f);
+            projectile.missleAngle = GetFloat(projectileNode, "missleAngle", 0.0f);
+            projectile.health = GetFloat(projectileNode, "health", 0.0f);
         }
-        XmlNodeList xmlNodeList7 = input.SelectNodes("/Data/Timers/Timer");
-        foreach (XmlNode xmlNode7 in xmlNodeList7)
-            game.timer[GetInt(xmlNode7, "i", 0)] = GetFloat(xmlNode7, "t", 0f);
+        foreach (XmlNode timerNode in input.SelectNodes("/Data/Timers/Timer"))
+            game.timer[GetInt(timerNode, "i", 0)] = GetFloat(timerNode, "t", 0f);
         game.events.events.Clear();
-        xmlNodeList7 = input.SelectNodes("/Data/Events/Event");
-        foreach (XmlNode xmlNode in xmlNodeList7)
+        foreach (XmlNode eventNode in input.SelectNodes("/Data/Events/Event"))
         {
             game.events.AddEvent();
             Event ev = game.events.events[game.events.events.Count - 1];
-            ev.name = GetString(xmlNode, "name", "Event");
-            ev.active = GetBool(xmlNode, "active", false);
-            ev.log = GetBool(xmlNode, "log", true);
-            XmlNodeList xmlNodeList2 = xmlNode.SelectNodes("Triggers/Trigger");
-            foreach (XmlNode xmlNode2 in xmlNodeList2)
+            ev.name = GetString(eventNode, "name", "Event");
+            ev.active = GetBool(eventNode, "active", false);
+            ev.log = GetBool(eventNode, "log", true);
+            foreach (XmlNode triggerNode in eventNode.SelectNodes("Triggers/Trigger"))
             {
                 ev.AddElement("Trigger");
                 Element element = ev.triggers[ev.triggers.Count - 1];
-                element.SetEventElement(game.events.eventElements[GetInt(xmlNode2, "id", 0)]);
-                foreach (XmlNode selectNode in xmlNode2.SelectNodes("Variables/var"))
-                    element.var[GetInt(selectNode, "id", 0)] = GetString(selectNode, "v", string.Empty);
+                element.SetEventElement(game.events.eventElements[GetInt(triggerNode, "id", 0)]);
+                foreach (XmlNode varNode in triggerNode.SelectNodes("Variables/var"))
+                    element.var[GetInt(varNode, "id", 0)] = GetString(varNode, "v", string.Empty);
             }
-            xmlNodeList2 = xmlNode.SelectNodes("Actions/Action");
-            foreach (XmlNode xmlNode2 in xmlNodeList2)
+            foreach (XmlNode actionNode in eventNode.SelectNodes("Actions/Action"))
             {
                 ev.AddElement("Action");
                 Element element = ev.actions[ev.actions.Count - 1];
-                element.SetEventElement(game.events.eventElements[GetInt(xmlNode2, "id", 0)]);
-                foreach (XmlNode selectNode in xmlNode2.SelectNodes("Variables/var"))
-                    element.var[GetInt(selectNode, "id", 0)] = GetString(selectNode, "v", string.Empty);
+                element.SetEventElement(game.events.eventElements[GetInt(actionNode, "id", 0)]);
+                foreach (XmlNode varNode in actionNode.SelectNodes("Variables/var"))
+                    element.var[GetInt(varNode, "id", 0)] = GetString(varNode, "v", string.Empty);
             }
         }
 

@@ -218,12 +218,12 @@ public static class MapSaver {
 					// Environment objects are written only for tiles without a building
 					// (buildingID -1), so objects on a built tile are dropped from the file.
 					if (tile.environmentObjects.Count > 0 && tile.buildingID == -1) {							
-						foreach (GameObject dynamic in tile.environmentObjects) {
+						foreach (GameObject environmentObject in tile.environmentObjects) {
 							XmlElement env = doc.CreateElement ("E");
-							env.SetAttribute ("x", dynamic.transform.position.x.ToString ());
-							env.SetAttribute ("y", dynamic.transform.position.y.ToString ());
-							env.SetAttribute ("z", dynamic.transform.position.z.ToString ());
-							env.SetAttribute ("r", dynamic.transform.rotation.eulerAngles.y.ToString ());
+							env.SetAttribute ("x", environmentObject.transform.position.x.ToString ());
+							env.SetAttribute ("y", environmentObject.transform.position.y.ToString ());
+							env.SetAttribute ("z", environmentObject.transform.position.z.ToString ());
+							env.SetAttribute ("r", environmentObject.transform.rotation.eulerAngles.y.ToString ());
 							xtile.AppendChild (env);
 						}
 					}
@@ -319,10 +319,10 @@ public static class MapSaver {
 				XmlElement vars = doc.CreateElement ("Variables");
 				int i = 0;
 				// Variables are numbered by their position in element.var, starting at 0.
-				foreach (string var in element.var) {
+				foreach (string value in element.var) {
 					XmlElement v = doc.CreateElement ("var");
 					v.SetAttribute ("id", i.ToString ());
-					v.SetAttribute ("v", var);
+					v.SetAttribute ("v", value);
 					vars.AppendChild (v);
 					i++;
 				}
@@ -330,26 +330,24 @@ public static class MapSaver {
 				triggers.AppendChild (t);
 			}
 			e.AppendChild (triggers);
-			// The triggers variable is reused to build the Actions element; the Triggers element
-			// was already appended above, so replacing the reference does not lose it.
-			triggers = doc.CreateElement (localName, "Actions", localName);
+			XmlElement actions = doc.CreateElement (localName, "Actions", localName);
 			foreach (Element element in evnt.actions) {
 				if (element.eventElement == null) continue;
 				XmlElement t = doc.CreateElement ("Action");
 				t.SetAttribute ("id", element.eventElement.id.ToString ());
 				XmlElement vars = doc.CreateElement ("Variables");
 				int i = 0;
-				foreach (string var in element.var) {
+				foreach (string value in element.var) {
 					XmlElement v = doc.CreateElement ("var");
 					v.SetAttribute ("id", i.ToString ());
-					v.SetAttribute ("v", var);
+					v.SetAttribute ("v", value);
 					vars.AppendChild (v);
 					i++;
 				}
 				t.AppendChild (vars);
-				triggers.AppendChild (t);
+				actions.AppendChild (t);
 			}
-			e.AppendChild (triggers);
+			e.AppendChild (actions);
 			events.AppendChild (e);
 		}
 

@@ -47,7 +47,7 @@ public class Player
 		activeTiles = new List<Tile>();
 		// Twenty control groups are always allocated, indexed 0 to 19.
 		controlGroups = new HashSet<Tile>[20];
-		for (int i = 0; i < 20; i++)
+		for (int i = 0; i < controlGroups.Length; i++)
 			controlGroups[i] = new HashSet<Tile>();
 
 		targetUpgrade = -1;
@@ -110,30 +110,30 @@ public class Player
 		// Reset buildings to original stats
 		foreach (BuildingData b in buildingData)
 		{
-			BuildingData b2 = game.buildingData[b.id];
-			b.territoryRange = b2.territoryRange;
-			b.range = b2.range;
-			b.minRange = b2.minRange;
-			b.constructionTime = b2.constructionTime;
-			b.metalCost = b2.metalCost;
-			b.energyCost = b2.energyCost;
-			b.metalProduction = b2.metalProduction;
-			b.metalStorage = b2.metalStorage;
-			b.energyProduction = b2.energyProduction;
-			b.energyStorage = b2.energyStorage;
-			b.technology = b2.technology;
-			b.reload = b2.reload;
-			b.damage = b2.damage;
-			b.maxHealth = b2.maxHealth;
-			b.maxShield = b2.maxShield;
-			b.bonusEnergyProduction = b2.bonusEnergyProduction;
-			b.bonusMetalCost = b2.bonusMetalCost;
-			b.bonusEnergyCost = b2.bonusEnergyCost;
-			b.bonusDamage = b2.bonusDamage;
-			b.bonusMetalProduction = b2.bonusMetalProduction;
-			b.bonusReload = b2.bonusReload;
-			b.bonusDamageReduction = b2.bonusDamageReduction;
-			b.bonusHealthRegen = b2.bonusHealthRegen;
+			BuildingData original = game.buildingData[b.id];
+			b.territoryRange = original.territoryRange;
+			b.range = original.range;
+			b.minRange = original.minRange;
+			b.constructionTime = original.constructionTime;
+			b.metalCost = original.metalCost;
+			b.energyCost = original.energyCost;
+			b.metalProduction = original.metalProduction;
+			b.metalStorage = original.metalStorage;
+			b.energyProduction = original.energyProduction;
+			b.energyStorage = original.energyStorage;
+			b.technology = original.technology;
+			b.reload = original.reload;
+			b.damage = original.damage;
+			b.maxHealth = original.maxHealth;
+			b.maxShield = original.maxShield;
+			b.bonusEnergyProduction = original.bonusEnergyProduction;
+			b.bonusMetalCost = original.bonusMetalCost;
+			b.bonusEnergyCost = original.bonusEnergyCost;
+			b.bonusDamage = original.bonusDamage;
+			b.bonusMetalProduction = original.bonusMetalProduction;
+			b.bonusReload = original.bonusReload;
+			b.bonusDamageReduction = original.bonusDamageReduction;
+			b.bonusHealthRegen = original.bonusHealthRegen;
 		}
 
 		// Process unlocked upgrades
@@ -508,7 +508,7 @@ public class Player
 		int buildScore = -9999;
 
 		int score;
-		bool afford;
+		bool cannotAffordHere;
 		bool cannotAfford = false;
 		
 		// Rebuild 
@@ -518,7 +518,7 @@ public class Player
 			{
 				foreach (Tile t in n.emptyTiles)
 				{
-					if (t.lastBuildingID[player] > -1 && t.hasDebris == false && CanPlaceBuilding(t, n, t.lastBuildingID[player], out afford, 6))
+					if (t.lastBuildingID[player] > -1 && t.hasDebris == false && CanPlaceBuilding(t, n, t.lastBuildingID[player], out cannotAffordHere, 6))
 					{
 						// Rebuild sites are chosen at random among eligible ones in the first
 						// network that has any.
@@ -562,9 +562,9 @@ public class Player
 				{
 					foreach (Tile t in n.emptyTiles)
 					{
-						if (CanPlaceBuilding(t, n, b, out afford, b <= 2 ? 2 : 0))
+						if (CanPlaceBuilding(t, n, b, out cannotAffordHere, b <= 2 ? 2 : 0))
 						{
-							score = t.GetBuildScore(player, scoring, difficulty);;
+							score = t.GetBuildScore(player, scoring, difficulty);
 							if (score > buildScore)
 							{
 								buildScore = score;
@@ -573,7 +573,7 @@ public class Player
 						}
 						// The out value is true only when metal alone blocked a valid placement,
 						// which marks the building to retry.
-						cannotAfford |= afford;
+						cannotAfford |= cannotAffordHere;
 					}
 				}
 
@@ -607,27 +607,27 @@ public class Player
 			// During map generation only the placement network is searched and metal is not
 			// required.
 			Network n = game.mapPlacementNetwork;
-			bool skipNetwork2 = false;
+			bool skipNetwork = false;
 			// Don't build a new building 0 if at max density and not specified to ignore
-			skipNetwork2 |= (!ignore && b == 0 && (float)n.activeTiles.Count / (n.activeTiles.Count + n.emptyTiles.Count - n.specialTiles.Count - n.waterTiles.Count - n.voidTiles.Count) <= 0.45f + aiDensity * 0.05f);
+			skipNetwork |= (!ignore && b == 0 && (float)n.activeTiles.Count / (n.activeTiles.Count + n.emptyTiles.Count - n.specialTiles.Count - n.waterTiles.Count - n.voidTiles.Count) <= 0.45f + aiDensity * 0.05f);
 			// Don't build a new power if energy is over 90% maxed
-			skipNetwork2 |= (!ignore && b == 2 && n.energyProductionAll / n.energyUsageAll >= 0.95f + difficulty * 0.05f && n.energyProductionTiles.Count != 0);
+			skipNetwork |= (!ignore && b == 2 && n.energyProductionAll / n.energyUsageAll >= 0.95f + difficulty * 0.05f && n.energyProductionTiles.Count != 0);
 
 			// Search this network for new building
-			if (!skipNetwork2)
+			if (!skipNetwork)
 			{
 				foreach (Tile t in n.emptyTiles)
 				{
-					if (CanPlaceBuilding(t, n, b, out afford, b <= 2 ? 2 : 0))
+					if (CanPlaceBuilding(t, n, b, out cannotAffordHere, b <= 2 ? 2 : 0))
 					{
-						score = t.GetBuildScore(player, scoring, difficulty);;
+						score = t.GetBuildScore(player, scoring, difficulty);
 						if (score > buildScore)
 						{
 							buildScore = score;
 							bt = t;
 						}
 					}
-					cannotAfford |= afford;
+					cannotAfford |= cannotAffordHere;
 				}
 			}
 
@@ -672,7 +672,7 @@ public class Player
 				{
 					if (t.player == player && t.buildingID == b)
 					{
-						score = t.GetBuildScore(player, scoring, difficulty);;
+						score = t.GetBuildScore(player, scoring, difficulty);
 						if (score > buildScore)
 						{
 							buildScore = score;

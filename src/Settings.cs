@@ -128,11 +128,11 @@ public class Settings : MonoBehaviour
         doc.XmlResolver = null;
         doc.Load(FileManager.GetFileCampaign());
         XmlNodeList nodeList = doc.SelectNodes("/Data/Missions/Mission");
-        foreach (XmlNode node2 in nodeList)
+        foreach (XmlNode missionNode in nodeList)
         {
             // Saving is off because the campaign file was just read; progress only moves upward,
             // so duplicate mission entries keep the highest values.
-            SetCampaignProgress(GetInt(node2, "i"), GetInt(node2, "d"), GetInt(node2, "t"), false);
+            SetCampaignProgress(GetInt(missionNode, "i"), GetInt(missionNode, "d"), GetInt(missionNode, "t"), false);
         }
 
         Screen.fullScreen = fullscreen;
@@ -270,10 +270,10 @@ public class Settings : MonoBehaviour
 
     public static void AddElement(XmlElement currentNode, string elementName, string elementValue)
     {
-        XmlElement element1 = currentNode.OwnerDocument.CreateElement(elementName);
-        XmlText text1 = currentNode.OwnerDocument.CreateTextNode(elementValue);
-        element1.AppendChild(text1);
-        currentNode.AppendChild(element1);
+        XmlElement newNode = currentNode.OwnerDocument.CreateElement(elementName);
+        XmlText textNode = currentNode.OwnerDocument.CreateTextNode(elementValue);
+        newNode.AppendChild(textNode);
+        currentNode.AppendChild(newNode);
     }
 
     /// <summary>
