@@ -296,9 +296,9 @@ public class Network{
 
   public void SpendEnergy(float e){
     foreach(Tile t in energyStorageTiles){
-      float add = (e > t.energy) ? t.energy : e;
-      t.energy -= add;
-      e -= add;
+      float used = (e > t.energy) ? t.energy : e;
+      t.energy -= used;
+      e -= used;
     }
   }
 }

@@ -75,10 +75,10 @@ public class Projectile : MonoBehaviour
 
             distance += speed * Time.deltaTime;
             transform.position += transform.right * speed * Time.deltaTime;
-            Tile tile2 = game.GetTileFromC(Game.PtoC(transform.position));
+            Tile currentTile = game.GetTileFromC(Game.PtoC(transform.position));
 
             // Leaving the map grid destroys the projectile before any tile field is read.
-            if (tile2 == null)
+            if (currentTile == null)
             {
                 Destroy();
                 return;
@@ -86,48 +86,47 @@ public class Projectile : MonoBehaviour
 
             // Missiles register on the tile they occupy so other code can find them there; the old
             // tile is cleared first so each missile sits in only one list.
-            if (type == 2 && tile2 != lastTile)
+            if (type == 2 && currentTile != lastTile)
             {
                 if (lastTile != null) lastTile.missiles.Remove(this);
-                tile2.missiles.Add(this);
-                lastTile = tile2;
+                currentTile.missiles.Add(this);
+                lastTile = currentTile;
             }
 
             // Ground contact is checked before range and shields, so a shell that hits terrain
             // never damages a shield in the same frame.
-            if (transform.position.y <= tile2.p.y)
+            if (transform.position.y <= currentTile.p.y)
             {
-                if (type == 6) DestroyLand(tile2);
-                Shock(tile2);
+                if (type == 6) DestroyLand(currentTile);
+                Shock(currentTile);
                 Destroy();
                 return;
             }
 
             // Range is measured in tiles from the launch tile, not in flown distance.
-            if (Game.GetTileDistance(tile.cc, tile2.cc) > range)
+            if (Game.GetTileDistance(tile.cc, currentTile.cc) > range)
             {
-                Shock(tile2);
+                Shock(currentTile);
                 Destroy();
                 return;
             }
 
             // Damage Shields (same tile)
-            if (tile2.player != player && tile2.building != null && tile2.shield > 0)
+            if (currentTile.player != player && currentTile.building != null && currentTile.shield > 0)
             {
                 // Squared distances avoid a square root; both sides are squared so the comparison
                 // is unchanged.
-                float shieldDistance = Vector3.SqrMagnitude(transform.position - tile2.p);
-                float shieldSize = tile2.shieldSize * tile2.shieldSize;
-                if (shieldDistance < shieldSize)
+                float shieldDistance = Vector3.SqrMagnitude(transform.position - currentTile.p);
+                if (shieldDistance < currentTile.shieldSize * currentTile.shieldSize)
                 {
                     // Type 1 deals double damage to shields only; buildings take normal damage.
-                    tile2.DamageShield(damage * ((type == 1) ? 2 : 1), transform.position);
+                    currentTile.DamageShield(damage * ((type == 1) ? 2 : 1), transform.position);
                     Destroy();
                     return;
                 }
             }
             // Damage Shields (Adjacent tiles)
-            foreach (Tile t in game.GetTilesInRange(tile2.cc, 2, 1, true))
+            foreach (Tile t in game.GetTilesInRange(currentTile.cc, 2, 1, true))
             {
                 if (t.player != player && t.building != null && t.shield > 0)
                 {
@@ -141,17 +140,17 @@ public class Projectile : MonoBehaviour
                 }
             }
 
-            if(tile2.player != player && tile2.building != null)
+            if(currentTile.player != player && currentTile.building != null)
             {
                 // A building under construction uses a fixed 0.5 height and radius instead of its
                 // hitbox.
-                if(transform.position.y <= ((tile2.constructing) ? tile2.p.y + 0.5f : tile2.p.y + tile2.building.hitboxHeight))
+                if(transform.position.y <= ((currentTile.constructing) ? currentTile.p.y + 0.5f : currentTile.p.y + currentTile.building.hitboxHeight))
                 {
                     // Horizontal distance only; height was already checked above.
-                    if (Vector2.Distance(new Vector2(tile2.p.x, tile2.p.z), new Vector2(transform.position.x, transform.position.z)) <= ((tile2.constructing) ? 0.5f : tile2.building.hitboxRadius))
+                    if (Vector2.Distance(new Vector2(currentTile.p.x, currentTile.p.z), new Vector2(transform.position.x, transform.position.z)) <= ((currentTile.constructing) ? 0.5f : currentTile.building.hitboxRadius))
                     {
-                        tile2.DamageBuilding(damage);
-                        Shock(tile2);
+                        currentTile.DamageBuilding(damage);
+                        Shock(currentTile);
                         Destroy();
                         return;
                     }
@@ -170,8 +169,8 @@ public class Projectile : MonoBehaviour
         if (type != 5) return;
         
         tile.DamageShock(3);
-        foreach (Tile tile2 in tile.adjacentTiles)
-            tile2.DamageShock(3);
+        foreach (Tile adjacent in tile.adjacentTiles)
+            adjacent.DamageShock(3);
     }
 
     /// <summary>

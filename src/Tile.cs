@@ -698,22 +698,22 @@ public class Tile
             float speed = rotateZSpeed * Time.deltaTime * energyPenalty;
             // Turning is rate-limited per frame: 20 deg/s pitch and 90 deg/s yaw, scaled by energy
             // penalty.
-            Vector3 change = new Vector3(0, 0, Mathf.Clamp(targetZ - oldZ, -speed, speed));
-            building.turretRotate2.transform.Rotate(change);
+            Vector3 pitchTurn = new Vector3(0, 0, Mathf.Clamp(targetZ - oldZ, -speed, speed));
+            building.turretRotate2.transform.Rotate(pitchTurn);
 
             rot = building.turretRotate1.transform.rotation.eulerAngles;
             float oldY = rot.y;
             float targetY = -Game.GetTileYAngle(this, weaponTarget);
 
             speed = rotateYSpeed * Time.deltaTime * energyPenalty;
-            Vector3 change2 = new Vector3(0, Mathf.Clamp(Mathf.DeltaAngle(oldY, targetY), -speed, speed), 0);
-            building.turretRotate1.transform.Rotate(change2);
+            Vector3 yawTurn = new Vector3(0, Mathf.Clamp(Mathf.DeltaAngle(oldY, targetY), -speed, speed), 0);
+            building.turretRotate1.transform.Rotate(yawTurn);
 
             if (reloadRemaining <= 0)
             {
                 // Fires only when this frame's turn was at most 0.1 degrees on both axes, meaning
                 // the turret is on target. Otherwise it retries after 0.1 s.
-                if (Mathf.Abs(change.z) <= 0.1f && Mathf.Abs(change2.y) <= 0.1f)
+                if (Mathf.Abs(pitchTurn.z) <= 0.1f && Mathf.Abs(yawTurn.y) <= 0.1f)
                 {
                     // The turret cooldown is reload * bonusReload, but recoil animation always
                     // uses the unscaled reload.
@@ -750,32 +750,30 @@ public class Tile
             if (buildingData.projectileID == 2)
             {
                 // Projectile 2 always pitches to a fixed 40 degrees, so the computed pitch is
-                // discarded. The projectile spawns with the barrel's rotation rather than r.
+                // discarded. The projectile spawns with the barrel's rotation.
                 targetZ = 40;
             }
 
             float speed = rotateZSpeed * Time.deltaTime * energyPenalty;
-            Vector3 change = new Vector3(0, 0, Mathf.Clamp(targetZ - oldZ, -speed, speed));
-            building.turretRotate2.transform.Rotate(change);
+            Vector3 pitchTurn = new Vector3(0, 0, Mathf.Clamp(targetZ - oldZ, -speed, speed));
+            building.turretRotate2.transform.Rotate(pitchTurn);
 
             rot = building.turretRotate1.transform.rotation.eulerAngles;
             float oldY = rot.y;
             float targetY = -Game.GetTileYAngle(this, weaponTarget);
 
             speed = rotateYSpeed * Time.deltaTime * energyPenalty;
-            Vector3 change2 = new Vector3(0, Mathf.Clamp(Mathf.DeltaAngle(oldY, targetY), -speed, speed), 0);
-            building.turretRotate1.transform.Rotate(change2);
+            Vector3 yawTurn = new Vector3(0, Mathf.Clamp(Mathf.DeltaAngle(oldY, targetY), -speed, speed), 0);
+            building.turretRotate1.transform.Rotate(yawTurn);
 
             if (reloadRemaining <= 0)
             {
-                if (Mathf.Abs(change.z) <= 0.1f && Mathf.Abs(change2.y) <= 0.1f)
+                if (Mathf.Abs(pitchTurn.z) <= 0.1f && Mathf.Abs(yawTurn.y) <= 0.1f)
                 {
                     reloadRemaining = buildingData.reload * bonusReload;
                     recoiling1[nextCannon] = true;
                     recoiling2[nextCannon] = false;
                     recoilRemaining[nextCannon] = buildingData.reload;
-
-                    Quaternion r = Quaternion.Euler(0, targetY, Game.GetZAngle(building.turretCannon[0].transform.position, weaponTarget.p + Vector3.up * weaponTarget.building.hitboxHeight * 0.5f));
 
                     GameObject o = GameObject.Instantiate(game.prefabProjectiles[buildingData.projectileID], building.turretCannon[nextCannon].transform.position, building.turretRotate2.transform.rotation, game.folderProjectiles.transform);
                     o.GetComponent<Projectile>().Setup(game, player, this, weaponTarget, buildingData.damage * bonusDamage, buildingData.range, true);
@@ -801,16 +799,16 @@ public class Tile
 
             // Missile beams turn three times faster than cannons.
             float speed = rotateZSpeed * Time.deltaTime * energyPenalty * 3;
-            Vector3 change = new Vector3(0, 0, Mathf.Clamp(targetZ - oldZ, -speed, speed));
-            building.turretRotate2.transform.Rotate(change);
+            Vector3 pitchTurn = new Vector3(0, 0, Mathf.Clamp(targetZ - oldZ, -speed, speed));
+            building.turretRotate2.transform.Rotate(pitchTurn);
 
             rot = building.turretRotate1.transform.rotation.eulerAngles;
             float oldY = rot.y;
             float targetY = -Game.GetTileYAngle2(this, targetMissile.transform.position);
 
             speed = rotateYSpeed * Time.deltaTime * energyPenalty * 3;
-            Vector3 change2 = new Vector3(0, Mathf.Clamp(Mathf.DeltaAngle(oldY, targetY), -speed, speed), 0);
-            building.turretRotate1.transform.Rotate(change2);
+            Vector3 yawTurn = new Vector3(0, Mathf.Clamp(Mathf.DeltaAngle(oldY, targetY), -speed, speed), 0);
+            building.turretRotate1.transform.Rotate(yawTurn);
 
             if (reloadRemaining <= 0)
             {
@@ -853,18 +851,18 @@ public class Tile
 
             // Repair beams turn fifteen times faster and allow 1 degree of error.
             float speed = rotateZSpeed * Time.deltaTime * energyPenalty * 15;
-            Vector3 change = new Vector3(0, 0, Mathf.Clamp(targetZ - oldZ, -speed, speed));
-            building.turretRotate2.transform.Rotate(change);
+            Vector3 pitchTurn = new Vector3(0, 0, Mathf.Clamp(targetZ - oldZ, -speed, speed));
+            building.turretRotate2.transform.Rotate(pitchTurn);
 
             rot = building.turretRotate1.transform.rotation.eulerAngles;
             float oldY = rot.y;
             float targetY = -Game.GetTileYAngle2(this, targetPos);
 
             speed = rotateYSpeed * Time.deltaTime * energyPenalty * 15;
-            Vector3 change2 = new Vector3(0, Mathf.Clamp(Mathf.DeltaAngle(oldY, targetY), -speed, speed), 0);
-            building.turretRotate1.transform.Rotate(change2);
+            Vector3 yawTurn = new Vector3(0, Mathf.Clamp(Mathf.DeltaAngle(oldY, targetY), -speed, speed), 0);
+            building.turretRotate1.transform.Rotate(yawTurn);
 
-            if (reloadRemaining <= 0 && Mathf.Abs(change.z) <= 1f && Mathf.Abs(change2.y) <= 1)
+            if (reloadRemaining <= 0 && Mathf.Abs(pitchTurn.z) <= 1f && Mathf.Abs(yawTurn.y) <= 1)
             {
                 beamObject.SetActive(true);
                 beamObject.transform.position = (building.turretCannon[0].transform.position + targetPos) / 2;
@@ -901,8 +899,7 @@ public class Tile
                 while (attempts > 0)
                 {
                     attempts--;
-                    int val = Random.Range(0, los.Count);
-                    Tile t = los[val];
+                    Tile t = los[Random.Range(0, los.Count)];
                     // An enemy-territory tile is preferred, then unowned, then the player's own.
                     // Only the first owner found per tile is considered.
                     for (int p = 0; p < game.playerCount; p++)
@@ -941,16 +938,16 @@ public class Tile
                     targetZ = 40;
                 }
                 float speed = rotateZSpeed * Time.deltaTime * energyPenalty;
-                Vector3 change = new Vector3(0, 0, Mathf.Clamp(targetZ - oldZ, -speed, speed));
-                building.turretRotate2.transform.Rotate(change);
+                Vector3 pitchTurn = new Vector3(0, 0, Mathf.Clamp(targetZ - oldZ, -speed, speed));
+                building.turretRotate2.transform.Rotate(pitchTurn);
 
                 rot = building.turretRotate1.transform.rotation.eulerAngles;
                 float oldY = rot.y;
                 float targetY = -Game.GetTileYAngle(this, roamTarget);
 
                 speed = rotateYSpeed * Time.deltaTime * energyPenalty;
-                Vector3 change2 = new Vector3(0, Mathf.Clamp(Mathf.DeltaAngle(oldY, targetY), -speed, speed), 0);
-                building.turretRotate1.transform.Rotate(change2);
+                Vector3 yawTurn = new Vector3(0, Mathf.Clamp(Mathf.DeltaAngle(oldY, targetY), -speed, speed), 0);
+                building.turretRotate1.transform.Rotate(yawTurn);
             }
         }
     }
@@ -1134,8 +1131,8 @@ public class Tile
                 {
                     for (int i = amount; i > 0; i--)
                     {
-                        Vector2 o = Random.insideUnitCircle / 3;
-                        environmentObjects.Add(GameObject.Instantiate(game.environmentObjects[tileData.environmentType], new Vector3(o.x, 0, o.y) + p, Quaternion.Euler(0, Random.value * 360, 0), game.folderEnvironment.transform));
+                        Vector2 offset = Random.insideUnitCircle / 3;
+                        environmentObjects.Add(GameObject.Instantiate(game.environmentObjects[tileData.environmentType], new Vector3(offset.x, 0, offset.y) + p, Quaternion.Euler(0, Random.value * 360, 0), game.folderEnvironment.transform));
                     }
                 }
             }
@@ -1190,10 +1187,10 @@ public class Tile
         building.game = game;
         building.tile = this;
 
-        // Non-type-0 buildings default to preferring type 1 targets.
-        if (buildingData.type != 0)
+        // Non-economy buildings default to preferring offensive targets.
+        if (buildingData.type != (int)BuildingType.Economy)
         {
-            modeTarget = 1;
+            modeTarget = (int)BuildingType.Offensive;
         }
 
         if (pl > -1)
@@ -1593,8 +1590,8 @@ public class Tile
     {
         if (add && tileData.isLand && !hasMetal && !hasSteam && buildingID == -1)
         {
-            Vector2 o = Random.insideUnitCircle / 3;
-            environmentObjects.Add(GameObject.Instantiate(game.environmentObjects[tileData.environmentType], new Vector3(o.x, 0, o.y) + p, Quaternion.Euler(0, Random.value * 360, 0), game.folderEnvironment.transform));
+            Vector2 offset = Random.insideUnitCircle / 3;
+            environmentObjects.Add(GameObject.Instantiate(game.environmentObjects[tileData.environmentType], new Vector3(offset.x, 0, offset.y) + p, Quaternion.Euler(0, Random.value * 360, 0), game.folderEnvironment.transform));
         }
         else if (!add && environmentObjects.Count > 0)
         {
@@ -1644,8 +1641,7 @@ public class Tile
         switch (type)
         {
             case 0:
-                List<Tile> tiles = game.GetTilesInRange(cc, 2 + d, 1, true, false, false, false);
-                foreach (Tile t in tiles)
+                foreach (Tile t in game.GetTilesInRange(cc, 2 + d, 1, true, false, false, false))
                 {
                     int players = 0;
                     for (int ap = 0; ap < game.playerCount; ap++)
@@ -1672,16 +1668,15 @@ public class Tile
                 }
                 break;
             case 1:
-                List<Tile> tiles1 = game.GetTilesInRange(cc, 1 + d, 1, true, false, false, false);
-                foreach (Tile t in tiles1)
+                foreach (Tile t in game.GetTilesInRange(cc, 1 + d, 1, true, false, false, false))
                 {
                     if (t.player == pp && t.buildingID != -1)
                     {
-                        if (t.buildingData.type == 1)
+                        if (t.buildingData.type == (int)BuildingType.Offensive)
                         {
                             change += 3;
                         }
-                        else if (t.buildingData.type == 2)
+                        else if (t.buildingData.type == (int)BuildingType.Defensive)
                         {
                             change += 1;
                         }
@@ -1689,8 +1684,7 @@ public class Tile
                 }
                 break;
             case 2:
-                List<Tile> tiles2 = game.GetTilesInRange(cc, 1 + d, 1, true, false, false, false);
-                foreach (Tile t in tiles2)
+                foreach (Tile t in game.GetTilesInRange(cc, 1 + d, 1, true, false, false, false))
                 {
                     int players = 0;
                     for (int ap = 0; ap < game.playerCount; ap++)
@@ -1717,8 +1711,7 @@ public class Tile
                 }
                 break;
             case 3:
-                List<Tile> tiles3 = game.GetTilesInRange(cc, 1 + d, 1, true, false, false, false);
-                foreach (Tile t in tiles3)
+                foreach (Tile t in game.GetTilesInRange(cc, 1 + d, 1, true, false, false, false))
                 {
                     int players = 0;
                     for (int ap = 0; ap < game.playerCount; ap++)
@@ -1737,16 +1730,15 @@ public class Tile
                 }
                 break;
             case 4:
-                List<Tile> tiles4 = game.GetTilesInRange(cc, 1 + d, 1, true, false, false, false);
-                foreach (Tile t in tiles4)
+                foreach (Tile t in game.GetTilesInRange(cc, 1 + d, 1, true, false, false, false))
                 {
                     if (t.player == pp && t.buildingID != -1)
                     {
-                        if (t.buildingData.type == 2)
+                        if (t.buildingData.type == (int)BuildingType.Defensive)
                         {
                             change += 3;
                         }
-                        else if (t.buildingData.type == 1)
+                        else if (t.buildingData.type == (int)BuildingType.Offensive)
                         {
                             change += 1;
                         }

@@ -79,7 +79,7 @@ public class TilePreview{
                 if(t > 1 && game.tileMaxHeight > 7 - game.mapGenerationWater){
                     // Heights above water are rescaled into steps 1..6, then shifted to 2..7. For
                     // example, with water 2, max 14 and y=8, (6/12)*6=3 gives t=4.
-                    t = Mathf.Clamp(Mathf.RoundToInt(((float)t - game.mapGenerationWater)/((float)game.tileMaxHeight - game.mapGenerationWater) * 6f), 1, 6) + 1;
+                    t = Mathf.Clamp(Mathf.RoundToInt(((float)t - game.mapGenerationWater)/(game.tileMaxHeight - game.mapGenerationWater) * 6f), 1, 6) + 1;
                 }
                 // Maps the computed height to the first TileData with that standardHeight. If none
                 // matches, t stays the height and is used directly as an index.
@@ -152,8 +152,8 @@ public class TilePreview{
                 }
                 if(tileData.environmentType != -1){
                     for(int i = count; i > 0; i --){
-                        Vector2 carp = Random.insideUnitCircle/3;
-                        environmentObjects.Add(Object.Instantiate(game.environmentObjects[tileData.environmentType], new Vector3(carp.x, 0, carp.y) + p, Quaternion.Euler(0, Random.value * 360f, 0), game.folderEnvironment.transform));
+                        Vector2 offset = Random.insideUnitCircle/3;
+                        environmentObjects.Add(Object.Instantiate(game.environmentObjects[tileData.environmentType], new Vector3(offset.x, 0, offset.y) + p, Quaternion.Euler(0, Random.value * 360f, 0), game.folderEnvironment.transform));
                     }
                 }
             }
@@ -184,7 +184,7 @@ public class TilePreview{
         // Owner -1 means neutral and uses the game's building data. A player's building uses that
         // player's own copy.
         buildingData = pl == -1 ? game.buildingData[buildingID] : game.players[pl].buildingData[buildingID];
-        buildingObject = (GameObject)Object.Instantiate(game.prefabBuildings[b], p, Quaternion.Euler(0, 0, 0), game.folderBuildings.transform);
+        buildingObject = Object.Instantiate(game.prefabBuildings[b], p, Quaternion.Euler(0, 0, 0), game.folderBuildings.transform);
         building = buildingObject.GetComponent<Building>();
         if(pl > -1){
             building.SetColor(game.players[player].color);
