@@ -554,11 +554,11 @@ public class Menu : MonoBehaviour
         campaignDescription.text = campaignDescription.text.Replace("<UserName>", "Jordan");
 
         // Clears the five display slots before filling them in order from index 0.
-        for (int i2 = 0; i2 < 5; i2++)
+        for (int slot = 0; slot < 5; slot++)
         {
-            campaignNewBuildings[i2].gameObject.SetActive(false);
-            campaignNewUpgrades[i2].gameObject.SetActive(false);
-            campaignNewUpgradeLabels[i2].gameObject.SetActive(false);
+            campaignNewBuildings[slot].gameObject.SetActive(false);
+            campaignNewUpgrades[slot].gameObject.SetActive(false);
+            campaignNewUpgradeLabels[slot].gameObject.SetActive(false);
         }
 
         int b = 0;
@@ -569,30 +569,29 @@ public class Menu : MonoBehaviour
             // positions 3, 5, 7 and so on. A digit of 0 marks a new building and 1 to 4 mark an
             // upgrade level. For example "07.0.2" shows building 7 as new and its level II
             // upgrade.
-            int b2 = int.Parse(newTech.Substring(0, 2));
-            for (int u2 = 3; u2 <= newTech.Length; u2 += 2)
+            int buildingIndex = int.Parse(newTech.Substring(0, 2));
+            for (int position = 3; position <= newTech.Length; position += 2)
             {
-                int u3 = int.Parse(newTech.Substring(u2, 1));
-                if (u3 == 0)
+                int level = int.Parse(newTech.Substring(position, 1));
+                if (level == 0)
                 {
-                    if (b2 < prefabBuildingSprites.Length)
+                    if (buildingIndex < prefabBuildingSprites.Length)
                     {
                         campaignNewBuildings[b].gameObject.SetActive(true);
-                        campaignNewBuildings[b].sprite = prefabBuildingSprites[b2];
+                        campaignNewBuildings[b].sprite = prefabBuildingSprites[buildingIndex];
                         b++;
                     }
                 }
                 else
                 {
-                    if (u3 < 5 && b2 < prefabBuildingSprites.Length)
+                    if (level < 5 && buildingIndex < prefabBuildingSprites.Length)
                     {
                         campaignNewUpgrades[u].gameObject.SetActive(true);
-                        campaignNewUpgrades[u].sprite = prefabBuildingSprites[b2];
+                        campaignNewUpgrades[u].sprite = prefabBuildingSprites[buildingIndex];
                         campaignNewUpgradeLabels[u].gameObject.SetActive(true);
-                        int v2 = u3;
                         // Builds a Roman numeral from the level: 1 gives "I", 2 "II", 3 "III", 4
                         // "IV".
-                        campaignNewUpgradeLabels[u].text = 'I' + (v2 == 2 ? "I" : String.Empty) + (v2 == 3 ? "II" : String.Empty) + (v2 == 4 ? "V" : String.Empty);
+                        campaignNewUpgradeLabels[u].text = 'I' + (level == 2 ? "I" : String.Empty) + (level == 3 ? "II" : String.Empty) + (level == 4 ? "V" : String.Empty);
                         u++;
                     }
                 }
@@ -656,7 +655,7 @@ public class Menu : MonoBehaviour
 
             Game.DestroyAllChildren2(editorNewFileList.gameObject);
 
-            int i2 = 0;
+            int row = 0;
             foreach (string file in Directory.GetFiles(FileManager.GetFolderSaves()))
             {
                 if (Path.GetExtension(file) == "." + FileManager.fileExtension)
@@ -664,14 +663,14 @@ public class Menu : MonoBehaviour
                     GameObject ui = Instantiate(prefabUIFileName, editorNewFileList);
                     // Rows are 40 px apart, and the content height is set to match so the scroll
                     // view covers every file.
-                    ui.GetComponent<RectTransform>().localPosition = new Vector3(0, i2 * -40, 0);
+                    ui.GetComponent<RectTransform>().localPosition = new Vector3(0, row * -40, 0);
                     ui.GetComponent<UIFileName>().SetupMenu(this, file);
 
-                    i2++;
+                    row++;
                 }
             }
 
-            editorNewFileList.sizeDelta = new Vector2(editorNewFileList.sizeDelta.x, i2 * 40);
+            editorNewFileList.sizeDelta = new Vector2(editorNewFileList.sizeDelta.x, row * 40);
         }
         else if (i == 1)
         {
@@ -788,7 +787,7 @@ public class Menu : MonoBehaviour
         {
             File.Delete(FileManager.BuildLevelFilePath(FileManager.GetFolderEditor(), selectedMission.name));
             planet.missions.Remove(selectedMission);
-            planet.planetTiles[planet.selectedTile].color = 0;
+            planet.planetTiles[planet.selectedTile].color = (int)TileType.Void;
             planet.planetTiles[planet.selectedTile].ResetMesh();
             planet.saveEditorMissionData();
             ShowEditorMenu(-1);
@@ -875,7 +874,7 @@ public class Menu : MonoBehaviour
             {
                 // The old tile is cleared before the mission takes the new tile id, and missionID
                 // follows the tile.
-                planet.planetTiles[planet.selectedTile].color = 0;
+                planet.planetTiles[planet.selectedTile].color = (int)TileType.Void;
                 planet.planetTiles[planet.selectedTile].ResetMesh();
 
                 selectedMission.tileID = tileID;

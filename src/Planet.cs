@@ -607,54 +607,54 @@ public class Planet
             faces.Add(new List<int> { 259, 251, 155, 107, 203, 247 });
             faces.Add(new List<int> { 259, 247, 151, 103, 199, 243 });
 
-            // Every face starts as type 0. Only faces that have a mission are overwritten below.
+            // Every face starts as Void. Only faces that have a mission are overwritten below.
             foreach (List<int> face in faces)
             {
-                tileType.Add(0);
+                tileType.Add((int)TileType.Void);
             }
 
             // Each mission's tileID must lie in 0..131. The -1 default used when loading editor
             // XML would throw here. If two missions share a tile, the later one decides the type.
-            foreach (Mission m2 in missions)
+            foreach (Mission mission in missions)
             {
                 // This checks menu.missionType, while LoadMissions chose its list by the
                 // missionType passed into Generate. Both must name the same mode for the types to
                 // match the missions.
                 if (menu.missionType == "Campaign")
                 {
-                    if (m2.completed == true)
+                    if (mission.completed == true)
                     {
-                        tileType[m2.tileID] = 4;
+                        tileType[mission.tileID] = (int)TileType.Debris;
                         // A completed campaign mission stays available. Mission 0 is always
                         // available even when it is not completed. No other mission is made
                         // available here.
-                        m2.available = true;
+                        mission.available = true;
                     }
-                    else if (m2.missionID == 0)
+                    else if (mission.missionID == 0)
                     {
-                        tileType[m2.tileID] = 7;
-                        m2.available = true;
+                        tileType[mission.tileID] = (int)TileType.Special;
+                        mission.available = true;
                     }
                     else
                     {
-                        tileType[m2.tileID] = 3;
+                        tileType[mission.tileID] = (int)TileType.Land;
                     }
                 }
                 else if (menu.missionType == "Editor")
                 {
                     // In the editor, completed wins over finalized. Finalized wins over the plain
                     // draft type.
-                    if (m2.completed == true)
+                    if (mission.completed == true)
                     {
-                        tileType[m2.tileID] = 10;
+                        tileType[mission.tileID] = 10;
                     }
-                    else if (m2.finalized == true)
+                    else if (mission.finalized == true)
                     {
-                        tileType[m2.tileID] = 9;
+                        tileType[mission.tileID] = 9;
                     }
                     else
                     {
-                        tileType[m2.tileID] = 8;
+                        tileType[mission.tileID] = 8;
                     }
                 }
             }
@@ -665,12 +665,8 @@ public class Planet
 
             foreach (List<int> face in faces)
             {
-                // This local shadows the tileType field, which is why the list is read through
-                // this.tileType.
-                int tileType = this.tileType[j];
-
-                GameObject o = (GameObject)GameObject.Instantiate(menu.prefabPlanetTile, Vector3.zero, Quaternion.Euler(0, 0, 0), menu.planetObject.transform);
-                o.GetComponent<PlanetTile>().Setup(menu, this, j, tileType);
+                GameObject o = GameObject.Instantiate(menu.prefabPlanetTile, Vector3.zero, Quaternion.Euler(0, 0, 0), menu.planetObject.transform);
+                o.GetComponent<PlanetTile>().Setup(menu, this, j, tileType[j]);
                 o.name = "Tile " + j;
                 planetTiles.Add(o.GetComponent<PlanetTile>());
                 j += 1;
@@ -1053,18 +1049,17 @@ public class Planet
         {
             // The attribute names must match the ones LoadMissions reads. Booleans are written
             // with bool.ToString, giving "True" or "False".
-            XmlElement element1 = doc.CreateElement("Mission");
-            element1.SetAttribute("missionID", mission.missionID.ToString());
-            element1.SetAttribute("name", mission.name);
-            element1.SetAttribute("tileID", mission.tileID.ToString());
-            element1.SetAttribute("completed", mission.completed.ToString());
-            element1.SetAttribute("finalized", mission.finalized.ToString());
-            element1.SetAttribute("description", mission.description);
-            missionsElement.AppendChild(element1);
+            XmlElement missionElement = doc.CreateElement("Mission");
+            missionElement.SetAttribute("missionID", mission.missionID.ToString());
+            missionElement.SetAttribute("name", mission.name);
+            missionElement.SetAttribute("tileID", mission.tileID.ToString());
+            missionElement.SetAttribute("completed", mission.completed.ToString());
+            missionElement.SetAttribute("finalized", mission.finalized.ToString());
+            missionElement.SetAttribute("description", mission.description);
+            missionsElement.AppendChild(missionElement);
         }
 
-        string s = FileManager.GetFileEditor();
-        doc.Save(s);
+        doc.Save(FileManager.GetFileEditor());
     }
 
     /// <summary>

@@ -36,9 +36,9 @@ public class PlanetTile : MonoBehaviour
 		// excluded, so a tile is never its own neighbour.
 		foreach (List<int> face in planet.faces)
 		{
-			foreach (int facef in planet.faces[id])
+			foreach (int corner in planet.faces[id])
 			{
-				if (face.Contains(facef) && faceid != id)
+				if (face.Contains(corner) && faceid != id)
 				{
 					adjacentTiles.Add(faceid);
 
@@ -47,10 +47,10 @@ public class PlanetTile : MonoBehaviour
 					{
 						planet.tileType[id] = (int)TileType.Special;
 						color = (int)TileType.Special;
-						foreach (Mission m2 in planet.missions)
+						foreach (Mission mission in planet.missions)
 						{
-							if (m2.tileID == id)
-								m2.available = true;
+							if (mission.tileID == id)
+								mission.available = true;
 						}
 					}
 				}
@@ -112,10 +112,10 @@ public class PlanetTile : MonoBehaviour
 
 		menu.selectedMission = null;
 		// If several missions share this tile, the last one in the list wins.
-		foreach (Mission m2 in planet.missions)
+		foreach (Mission mission in planet.missions)
 		{
-			if (m2.tileID == id)
-				menu.selectedMission = m2;
+			if (mission.tileID == id)
+				menu.selectedMission = mission;
 		}
 
 		// Move back to campaign
