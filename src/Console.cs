@@ -84,15 +84,15 @@ public class Console
 
             // Sums the characters of all stored entries, including their colour tags, to bound the
             // size of the rendered text.
-            int c2 = 0;
-            foreach (string m2 in messages)
+            int length = 0;
+            foreach (string message in messages)
             {
-                c2 += m2.Length;
+                length += message.Length;
             }
 
             // Trims just the oldest entry once per call, so the total can stay above 10000 for
             // several calls after one very long message.
-            if (c2 > 10000)
+            if (length > 10000)
             {
                 messages.RemoveAt(0);
             }

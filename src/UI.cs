@@ -685,88 +685,88 @@ public class UI : MonoBehaviour
             popup.position = new Vector3(center, popup.position.y, popup.position.z);
 
             popupBuildingID = b;
-            string s1 = string.Empty;
-            string s2 = string.Empty;
+            string textLeft = string.Empty;
+            string textRight = string.Empty;
 
             BuildingData d = game.player.buildingData[popupBuildingID];
 
 
-            s1 += "Metal Cost\n";
-            s2 += d.metalCost + "\n";
+            textLeft += "Metal Cost\n";
+            textRight += d.metalCost + "\n";
 
-            s1 += "Construction Time\n";
-            s2 += d.constructionTime + "\n";
+            textLeft += "Construction Time\n";
+            textRight += d.constructionTime + "\n";
 
-            s1 += "Health\n";
-            s2 += d.maxHealth + "\n";
+            textLeft += "Health\n";
+            textRight += d.maxHealth + "\n";
 
             if (d.maxShield > 0)
             {
-                s1 += "Shield\n";
-                s2 += d.maxShield + "\n";
+                textLeft += "Shield\n";
+                textRight += d.maxShield + "\n";
             }
 
             if (d.energyCost > 0)
             {
-                s1 += "Energy Usage\n";
-                s2 += d.energyCost + "\n";
+                textLeft += "Energy Usage\n";
+                textRight += d.energyCost + "\n";
             }
 
             if (d.metalProduction > 0)
             {
-                s1 += "Metal Production\n";
-                s2 += d.metalProduction + "\n";
+                textLeft += "Metal Production\n";
+                textRight += d.metalProduction + "\n";
             }
 
             if (d.metalStorage > 0)
             {
-                s1 += "Metal Storage\n";
-                s2 += d.metalStorage + "\n";
+                textLeft += "Metal Storage\n";
+                textRight += d.metalStorage + "\n";
             }
 
             if (d.energyProduction > 0)
             {
-                s1 += "Energy Production\n";
-                s2 += d.energyProduction + "\n";
+                textLeft += "Energy Production\n";
+                textRight += d.energyProduction + "\n";
             }
 
             if (d.energyStorage > 0)
             {
-                s1 += "Energy Storage\n";
-                s2 += d.energyStorage + "\n";
+                textLeft += "Energy Storage\n";
+                textRight += d.energyStorage + "\n";
             }
 
             if (d.technology > 0)
             {
-                s1 += "Technology\n";
-                s2 += d.technology + "\n";
+                textLeft += "Technology\n";
+                textRight += d.technology + "\n";
             }
 
             if (d.range > 0)
             {
-                s1 += "Range\n";
+                textLeft += "Range\n";
                 // A minimum range is shown as a span, for example "2 - 6".
-                s2 += (d.minRange > 0 ? d.minRange + " - " : "") + d.range + "\n";
+                textRight += (d.minRange > 0 ? d.minRange + " - " : "") + d.range + "\n";
             }
 
             if (d.damage > 0)
             {
-                s1 += "Damage\n";
-                s2 += d.damage + "\n";
+                textLeft += "Damage\n";
+                textRight += d.damage + "\n";
             }
 
             // Negative damage marks a building that repairs, and it is shown as a positive Repair
             // value.
             if (d.damage < 0)
             {
-                s1 += "Repair\n";
-                s2 += -d.damage + "\n";
+                textLeft += "Repair\n";
+                textRight += -d.damage + "\n";
             }
 
             if (d.reload > 0)
             {
-                s1 += "Reload Time\n";
-                s2 += d.reload + "\n";
+                textLeft += "Reload Time\n";
+                textRight += d.reload + "\n";
             }
 
             if (d.bonusEnergyProduction > 0)
@@ -774,42 +774,42 @@ public class UI : MonoBehaviour
                 // Bonus lines go into the left column only, after the last stat row, so no value
                 // sits beside them. Fractions are shown as whole percents, floored: 0.25 shows as
                 // 25%.
-                s1 += "<color=white>+" + Mathf.FloorToInt(d.bonusEnergyProduction * 100) + "%</color> energy production to adjacent buildings";
+                textLeft += "<color=white>+" + Mathf.FloorToInt(d.bonusEnergyProduction * 100) + "%</color> energy production to adjacent buildings";
             }
             if (d.bonusMetalCost > 0)
             {
-                s1 += "<color=white>-" + Mathf.FloorToInt(d.bonusMetalCost * 100) + "%</color> metal cost to adjacent buildings";
+                textLeft += "<color=white>-" + Mathf.FloorToInt(d.bonusMetalCost * 100) + "%</color> metal cost to adjacent buildings";
             }
             if (d.bonusEnergyCost > 0)
             {
-                s1 += "<color=white>-" + Mathf.FloorToInt(d.bonusEnergyCost * 100) + "%</color> energy cost to adjacent buildings";
+                textLeft += "<color=white>-" + Mathf.FloorToInt(d.bonusEnergyCost * 100) + "%</color> energy cost to adjacent buildings";
             }
             if (d.bonusDamage > 0)
             {
-                s1 += "<color=white>+" + Mathf.FloorToInt(d.bonusDamage * 100) + "%</color> weapon damage to adjacent buildings";
+                textLeft += "<color=white>+" + Mathf.FloorToInt(d.bonusDamage * 100) + "%</color> weapon damage to adjacent buildings";
             }
             if (d.bonusMetalProduction > 0)
             {
-                s1 += "<color=white>+" + Mathf.FloorToInt(d.bonusMetalProduction * 100) + "%</color> metal production to adjacent buildings";
+                textLeft += "<color=white>+" + Mathf.FloorToInt(d.bonusMetalProduction * 100) + "%</color> metal production to adjacent buildings";
             }
             if (d.bonusReload > 0)
             {
-                s1 += "<color=white>-" + Mathf.FloorToInt(d.bonusReload * 100) + "%</color> reload time to adjacent buildings";
+                textLeft += "<color=white>-" + Mathf.FloorToInt(d.bonusReload * 100) + "%</color> reload time to adjacent buildings";
             }
             if (d.bonusDamageReduction > 0)
             {
-                s1 += "<color=white>-" + Mathf.FloorToInt(d.bonusDamageReduction * 100) + "%</color> damage recieved to adjacent buildings";
+                textLeft += "<color=white>-" + Mathf.FloorToInt(d.bonusDamageReduction * 100) + "%</color> damage recieved to adjacent buildings";
             }
             if (d.bonusHealthRegen > 0)
             {
                 // Health regeneration is an absolute amount, not a fraction, so it is not
                 // multiplied by 100.
-                s1 += "<color=white>+" + Mathf.FloorToInt(d.bonusHealthRegen) + "</color> health regeneration to adjacent buildings";
+                textLeft += "<color=white>+" + Mathf.FloorToInt(d.bonusHealthRegen) + "</color> health regeneration to adjacent buildings";
             }
 
             popupName.text = d.name;
-            popupTextLeft.text = s1;
-            popupTextRight.text = s2;
+            popupTextLeft.text = textLeft;
+            popupTextRight.text = textRight;
             popupDescription.text = d.description;
         }
         else
@@ -1076,11 +1076,10 @@ public class UI : MonoBehaviour
         int i = 1;
         foreach (Network n in game.player.networks)
         {
-            GameObject g0 = Instantiate(prefabUINetwork, folderUINetworks.GetComponent<RectTransform>());
-            g0.name = "network";
-            RectTransform g0T = g0.GetComponent<RectTransform>();
-            g0T.position += new Vector3(0, -260 * game.settings.uiScale * (i - 1), 0);
-            n.uiNetwork = g0.GetComponent<UINetwork>();
+            GameObject panel = Instantiate(prefabUINetwork, folderUINetworks.GetComponent<RectTransform>());
+            panel.name = "network";
+            panel.GetComponent<RectTransform>().position += new Vector3(0, -260 * game.settings.uiScale * (i - 1), 0);
+            n.uiNetwork = panel.GetComponent<UINetwork>();
             // Time.timeScale is 0 only while UpdateResources runs, and the previous value is
             // restored right after, so game speed and pause are unchanged afterwards.
             float t = Time.timeScale;
@@ -1285,10 +1284,10 @@ public class UI : MonoBehaviour
                     {
                         if (d.type == k && d.buildKey == l)
                         {
-                            GameObject g0 = Instantiate(prefabBuildingEditor);
-                            g0.GetComponent<RectTransform>().SetParent(playersBuildingScrollContent);
-                            g0.GetComponent<RectTransform>().localPosition = new Vector3(0, j * -40, 0);
-                            playersBuildingEditor.Add(g0.GetComponent<UIBuildingEditor>());
+                            GameObject row = Instantiate(prefabBuildingEditor);
+                            row.GetComponent<RectTransform>().SetParent(playersBuildingScrollContent);
+                            row.GetComponent<RectTransform>().localPosition = new Vector3(0, j * -40, 0);
+                            playersBuildingEditor.Add(row.GetComponent<UIBuildingEditor>());
                             playersBuildingEditor[j].Setup(j, d.id, game, d.name);
                             game.inputFieldsTemp.Add(playersBuildingEditor[j].upgradesInput);
                             game.inputFieldsTemp.Add(playersBuildingEditor[j].densityInput);
@@ -2488,10 +2487,10 @@ public class UI : MonoBehaviour
         float y = -38;
         for (int i = 0; i < currentEvent.triggers.Count; i++)
         {
-            GameObject g0 = Instantiate(prefabUIElementButton, eventTriggers);
-            g0.GetComponent<RectTransform>().localPosition = new Vector3(0, y, 0);
-            g0.GetComponent<ElementButton>().Setup(game, "Trigger", i, currentEvent.triggers[i].GetElementDisplayText());
-            currentEventTriggers.Add(g0.GetComponent<ElementButton>());
+            GameObject button = Instantiate(prefabUIElementButton, eventTriggers);
+            button.GetComponent<RectTransform>().localPosition = new Vector3(0, y, 0);
+            button.GetComponent<ElementButton>().Setup(game, "Trigger", i, currentEvent.triggers[i].GetElementDisplayText());
+            currentEventTriggers.Add(button.GetComponent<ElementButton>());
             y -= 88;
         }
 
@@ -2500,10 +2499,10 @@ public class UI : MonoBehaviour
         y -= 38;
         for (int i = 0; i < currentEvent.actions.Count; i++)
         {
-            GameObject g0 = Instantiate(prefabUIElementButton, eventActions);
-            g0.GetComponent<RectTransform>().localPosition = new Vector3(0, y, 0);
-            g0.GetComponent<ElementButton>().Setup(game, "Action", i, currentEvent.actions[i].GetElementDisplayText());
-            currentEventActions.Add(g0.GetComponent<ElementButton>());
+            GameObject button = Instantiate(prefabUIElementButton, eventActions);
+            button.GetComponent<RectTransform>().localPosition = new Vector3(0, y, 0);
+            button.GetComponent<ElementButton>().Setup(game, "Action", i, currentEvent.actions[i].GetElementDisplayText());
+            currentEventActions.Add(button.GetComponent<ElementButton>());
             y -= 88;
         }
 
@@ -2709,14 +2708,13 @@ public class UI : MonoBehaviour
             float y = 0;
             for (int i = 0; i < currentElement.eventElement.varType.Length; i++)
             {
-                GameObject g0 = Instantiate(prefabUIElementVariableInput, eventElementVariablesArea);
-                UIElementVariable u0 = g0.GetComponent<UIElementVariable>();
-                eventUIElementVariables.Add(u0);
-                u0.Setup(game, i, currentElement.eventElement.varType[i], currentElement.@var[i]);
-                u0.rectTransform.localPosition = new Vector3(0, y, 0);
+                UIElementVariable variable = Instantiate(prefabUIElementVariableInput, eventElementVariablesArea).GetComponent<UIElementVariable>();
+                eventUIElementVariables.Add(variable);
+                variable.Setup(game, i, currentElement.eventElement.varType[i], currentElement.@var[i]);
+                variable.rectTransform.localPosition = new Vector3(0, y, 0);
                 // Variable inputs stack downward, each moved by the height of the one before it.
-                y -= u0.rectTransformInput.sizeDelta.y;
-                game.inputFieldsTemp.Add(u0.input);
+                y -= variable.rectTransformInput.sizeDelta.y;
+                game.inputFieldsTemp.Add(variable.input);
             }
         }
         else
@@ -2735,11 +2733,11 @@ public class UI : MonoBehaviour
         // The new element is added at the end of its list, then given the same definition and a
         // copy of each variable.
         currentEvent.AddElement(currentElementType);
-        Element e1 = currentElementType == "Trigger" ? currentEvent.triggers[currentEvent.triggers.Count - 1] : currentEvent.actions[currentEvent.actions.Count - 1];
-        e1.SetEventElement(currentElement.eventElement);
+        Element copy = currentElementType == "Trigger" ? currentEvent.triggers[currentEvent.triggers.Count - 1] : currentEvent.actions[currentEvent.actions.Count - 1];
+        copy.SetEventElement(currentElement.eventElement);
         for (int i = 0; i < currentElement.var.Length; i++)
         {
-            e1.@var[i] = currentElement.@var[i];
+            copy.@var[i] = currentElement.@var[i];
         }
         UpdateElements();
     }
@@ -2751,7 +2749,7 @@ public class UI : MonoBehaviour
     {
         int i = 0;
         int s = 0;
-        Element e1 = null;
+        Element neighbour = null;
         bool b = false;
         if (up)
         {
@@ -2762,9 +2760,9 @@ public class UI : MonoBehaviour
 
                 if (i > 0)
                 {
-                    e1 = currentEvent.triggers[s];
+                    neighbour = currentEvent.triggers[s];
                     currentEvent.triggers[s] = currentElement;
-                    currentEvent.triggers[i] = e1;
+                    currentEvent.triggers[i] = neighbour;
                     b = true;
                 }
             }
@@ -2775,9 +2773,9 @@ public class UI : MonoBehaviour
 
                 if (i > 0)
                 {
-                    e1 = currentEvent.actions[s];
+                    neighbour = currentEvent.actions[s];
                     currentEvent.actions[s] = currentElement;
-                    currentEvent.actions[i] = e1;
+                    currentEvent.actions[i] = neighbour;
                     b = true;
                 }
             }
@@ -2791,9 +2789,9 @@ public class UI : MonoBehaviour
 
                 if (i < currentEvent.triggers.Count - 1)
                 {
-                    e1 = currentEvent.triggers[s];
+                    neighbour = currentEvent.triggers[s];
                     currentEvent.triggers[s] = currentElement;
-                    currentEvent.triggers[i] = e1;
+                    currentEvent.triggers[i] = neighbour;
                     b = true;
                 }
             }
@@ -2804,9 +2802,9 @@ public class UI : MonoBehaviour
 
                 if (i < currentEvent.actions.Count - 1)
                 {
-                    e1 = currentEvent.actions[s];
+                    neighbour = currentEvent.actions[s];
                     currentEvent.actions[s] = currentElement;
-                    currentEvent.actions[i] = e1;
+                    currentEvent.actions[i] = neighbour;
                     b = true;
                 }
             }
@@ -3190,8 +3188,7 @@ public class UI : MonoBehaviour
             if (game.buildingData[i].type <= -1)
                 continue;
 
-            GameObject g0 = Instantiate(prefabUIBuildingSelection, selectionBuildings);
-            selectionBuilding[i] = g0.GetComponent<UIBuildingSelection>();
+            selectionBuilding[i] = Instantiate(prefabUIBuildingSelection, selectionBuildings).GetComponent<UIBuildingSelection>();
             selectionBuilding[i].Setup(game, i);
         }
         UpdateSelection();
