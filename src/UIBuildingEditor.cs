@@ -19,8 +19,8 @@ public class UIBuildingEditor : MonoBehaviour
 		game = g;
 		
 		buildingNameText.text = n;
-		// Density is only editable for buildings whose type is above 0.
-		densityInput.gameObject.SetActive(game.buildingData[bid].type > 0);
+		// Density is only editable for buildings whose type is above Economy.
+		densityInput.gameObject.SetActive(game.buildingData[bid].type > (int)BuildingType.Economy);
 	}
 	
 	public void ToggleActive ()

@@ -54,7 +54,7 @@ public class Upgrade
 	/// <summary>
 	/// Every new upgrade starts available, locked and unpurchased.
 	/// </summary>
-	public Upgrade (int i, int bid, int ix, int c, int tr, int r, int mr, float ct, float mc, float ec, float mp, float ms, float ep, float es, int tt, float rr, float dmg, float hp, float sh, float bep, float bmc, float bec, float bd, float bmp, float br, float bdr, float bhr)
+	public Upgrade (int i, int bid, int ix, int c, int tr, int r, int mr, float ct, float mc, float ec, float mp, float ms, float ep, float es, int te, float rr, float dmg, float hp, float sh, float bep, float bmc, float bec, float bd, float bmp, float br, float bdr, float bhr)
 	{
 		id = i;
 		buildingID = bid;
@@ -78,7 +78,7 @@ public class Upgrade
 
 		energyProduction = ep;
 		energyStorage = es;
-		technology = tt;
+		technology = te;
 
 		reload = rr;
 		damage = dmg;
